@@ -1,0 +1,29 @@
+// Stands in for UnityEngine.Debug: Log goes to standard output, warnings and errors to standard error.
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static bool isDebugBuild { get { return false; } }
+
+		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
+
+		public static void Log(object message) { Console.Out.WriteLine(Text(message)); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + Text(message)); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
+		public static void LogError(object message) { Console.Error.WriteLine("Error: " + Text(message)); }
+		public static void LogError(object message, Object context) { LogError(message); }
+		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
+
+		public static void Assert(bool condition, object message = null)
+		{
+			if (!condition)
+				LogError("Assertion failed" + (message != null ? ": " + message : string.Empty));
+		}
+	}
+}
