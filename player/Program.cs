@@ -114,7 +114,8 @@ public static class Program
 			return;
 		}
 		var data = new PointerEventData(EventSystem.current);
-		ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+		ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
 	}
 
 	static void Show(Transform t, int depth)

@@ -100,7 +100,7 @@ public class ELVONEXFindPathCostEvaluatorForInput : ELVONEXFindPathCostEvaluator
                 // source tile: the remaining morph progress divided by the morph speed, times
                 // 0.018.
                 float leftMorphValueToConvert = 1f - edge.ConnectFrom.Tile.MorphProgress;
-                float morphSpeedFromTile = from.Tile.MorphingSpeedPerPerson * Squad.RealTileMorphingSpeed;
+                float morphSpeedFromTile = edge.ConnectFrom.Tile.MorphingSpeedPerPerson * Squad.RealTileMorphingSpeed;
                 if (morphSpeedFromTile > 0f)
                     leftMorphValueToConvert /= morphSpeedFromTile;
                 result += leftMorphValueToConvert * 0.018f;

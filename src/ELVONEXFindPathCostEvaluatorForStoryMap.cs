@@ -38,9 +38,8 @@ public class ELVONEXFindPathCostEvaluatorForStoryMap : ELVONEXFindPathCostEvalua
         if (edge.ConnectTo.Tile==to.Tile)
             return result;
 
-        // This distance is between the query's end vertices, not the edge ends, so it adds the
-        // same amount to every edge.
-        result += (from.Position - to.Position).magnitude;
+        // The edge's own length.
+        result += (edge.ConnectFrom.Position - edge.ConnectTo.Position).magnitude;
 
 		if(Squad)
 		{

@@ -1338,9 +1338,9 @@ public class ELVONEXGameStateController : MonoBehaviour {
                             myPlayer = humanPlayers[0].Player;
                         }
                         ELVONEX_GAMERESULTTYPE gameResult = ELVONEXWorldController.Get().GameResult;
-                        // For any valid player, non-draw results are swapped before counting, so
-                        // PLAYER1WINS is counted as a loss and PLAYER2WINS as a win.
-                        if (myPlayer != ELVONEX_PLAYER.INVALID && gameResult != ELVONEX_GAMERESULTTYPE.DRAW)
+                        // The result is from PLAYER1's side, so it is swapped only for a human
+                        // playing PLAYER2.
+                        if (myPlayer == ELVONEX_PLAYER.PLAYER2 && gameResult != ELVONEX_GAMERESULTTYPE.DRAW)
                         {
                             if (gameResult == ELVONEX_GAMERESULTTYPE.PLAYER1WINS)
                             {
@@ -1558,7 +1558,7 @@ public class ELVONEXGameStateController : MonoBehaviour {
         CurrentCampaign = null;
         if (GameState == null)
         {
-            SaveState();            
+            LoadState();            
         }
 		if (GameState != null)
         {

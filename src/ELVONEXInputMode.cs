@@ -212,7 +212,7 @@ public class ELVONEXInputMode
 							}
 							else if((ELVONEXIngameUI.Get().PP_PauseOnly != null && ELVONEXIngameUI.Get().PP_PauseOnly.activeInHierarchy)
 							   || (ELVONEXIngameUI.Get().PP_PauseAfterGoalWonOnly != null && ELVONEXIngameUI.Get().PP_PauseAfterGoalWonOnly.activeInHierarchy)
-							   || ELVONEXGameStateController.LocalMultiplayerState != MULTIPLAYER_STATE.NONE) {
+							   || ELVONEXGameStateController.LocalMultiplayerState != ELVONEXGameStateController.LocalMultiplayerStates.None) {
 								ELVONEXIngameUI.Get().OnIngameMenuHide();
 								ELVONEXIngameUI.Get().SetPausePanelActive(false);
 								ELVONEXIngameUI.Get().SetGamePanelActive(true);

@@ -444,6 +444,7 @@ public class ELVONEXInventoryItemController:MonoBehaviour
     CanBePlacedOnExist = true;
     CanBePlacedOnTile = true;
     OnlyOnMyTiles = false;
+    OnlyOnMyTilesOrSquad = false;
     CanBePlacedOnResources = true;
     CanBePlacedOnBuilding = true;
     CanBePlacedOnSquad = true;

@@ -2093,7 +2093,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 			{
 				foreach (ELVONEXSetupPhaseButtonsController ui_slot in InventoryForCurrentPlayer.AvailableSetupPhaseSlots)
 				{
-					if (ui_slot == setupSlotControllerOnTile)
+					if (ui_slot.ConnectedSetupSlotControllerFromMap == setupSlotControllerOnTile)
 					{
 						if (CurrentSelectedSlot == ui_slot)
 						{

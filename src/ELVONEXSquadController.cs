@@ -29,6 +29,7 @@ public partial class ELVONEXSquadController:MonoBehaviour
 		}
 		// Never sends more than the squad's current active HP total.
 		amount=Mathf.Min(amount,PeopleHPSum);
+		PeopleToSend=amount;
 		IsDuringControll=false;
 		Path.Clear();		
 		for(int i=0;i<tileIndexes.Length-1;++i) {
