@@ -2435,9 +2435,6 @@ public class ELVONEXPadController : ELVONEXInputController
 					{
 						if(ELVONEXWorldController.Get().StoryMapController == null || ELVONEXWorldController.Get().StoryMapController.IsInitialized())
 						{
-							float offset = VirtualCursorPosition.x - Camera.main.WorldToScreenPoint(ELVONEXWorldController.Get().MainCamera.OffsetPosition).x + Camera.main.WorldToScreenPoint(Vector3.zero).x;
-							VirtualCursorPosition.x -= offset;
-							
 							Vector3 cursorPos = new Vector3(VirtualCursorPosition.x, VirtualCursorPosition.y, 0.0f);
 							
 							// Snapping goes screen to world, then to the tile grid, then back to
