@@ -2,6 +2,7 @@
 // no more. It registers the prefabs that the scripts load from Resources, builds each scene they load by
 // name (Scenes.cs), then runs the frame loop, reading the device from standard input, one line a step.
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -14,6 +15,13 @@ public static class Program
 		string platform = Environment.GetEnvironmentVariable("GAME_PLATFORM");
 		if (!string.IsNullOrEmpty(platform))
 			EngineHost.Platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), platform, true);
+		string language = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
+		if (!string.IsNullOrEmpty(language))
+			EngineHost.Language = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), language, true);
+		UnityEngine.Advertisements.Advertisement.ready = Environment.GetEnvironmentVariable("GAME_ADS_READY") == "1";
+		// .NET reports no user data folder while it doesn't exist, and the save would land in the
+		// working directory.
+		Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify));
 		Scenes.Register();
 		SceneManagerLoadFirst();
 		string line;
@@ -61,6 +69,13 @@ public static class Program
 		case "mouse":
 			EngineHost.SetMouse(new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0), 0, w.Length > 3 ? w[3] == "down" : Input.GetMouseButton(0));
 			break;
+		case "type":
+			InputField field = EventSystem.current.currentSelectedGameObject ? EventSystem.current.currentSelectedGameObject.GetComponent<InputField>() : null;
+			if (field != null && field.isFocused)
+				field.text += string.Join(" ", w.Skip(1));
+			else
+				Console.WriteLine("no focused input field");
+			break;
 		case "click":
 			Click(string.Join(" ", w.Skip(1)));
 			break;
@@ -82,6 +97,9 @@ public static class Program
 		case "quit":
 			EngineHost.Quit();
 			return;
+		case "net":
+			Net(w);
+			break;
 		default:
 			Console.WriteLine("unknown line: " + w[0]);
 			return;
@@ -105,9 +123,33 @@ public static class Program
 		EngineHost.SetAxis(inputName, 0);
 	}
 
+	// The opponent's side of an online match, through the Photon stand-in: it joins the room (this
+	// side is master client unless "guest"), sends an RPC with text arguments, or leaves the room.
+	static void Net(string[] w)
+	{
+		if (w[1] == "join")
+			PhotonNetwork.Host.JoinRoom(w.Length < 3 || w[2] != "guest");
+		else if (w[1] == "rpc")
+			PhotonNetwork.Host.DeliverRpc(w[2], w.Skip(3).Cast<object>().ToArray());
+		else if (w[1] == "leave")
+			PhotonNetwork.Host.OpponentLeaves();
+		else
+			Console.WriteLine("unknown net line: " + w[1]);
+	}
+
+	// PATH may end in #N: the N-th active object of that name under its parent, counted from 1.
 	static void Click(string path)
 	{
 		GameObject go = GameObject.Find(path);
+		int hash = path.LastIndexOf('#');
+		if (hash > 0)
+		{
+			int slash = path.LastIndexOf('/');
+			string name = path.Substring(slash + 1, hash - slash - 1);
+			GameObject parent = slash > 0 ? GameObject.Find(path.Substring(0, slash)) : null;
+			var found = parent == null ? Enumerable.Empty<Transform>() : parent.transform.Cast<Transform>().Where(c => c.name == name && c.gameObject.activeInHierarchy);
+			go = found.Skip(int.Parse(path.Substring(hash + 1)) - 1).Select(c => c.gameObject).FirstOrDefault();
+		}
 		if (go == null)
 		{
 			Console.WriteLine("no active object at " + path);
@@ -124,8 +166,16 @@ public static class Program
 			return;
 		string line = new string(' ', depth * 2) + t.name;
 		Text text = t.GetComponent<Text>();
-		if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
-			line += " \"" + text.text.Replace("\n", "\\n") + "\"";
+		TextMesh mesh = t.GetComponent<TextMesh>();
+		string shown = text != null && text.enabled ? text.text : mesh != null ? mesh.text : null;
+		if (!string.IsNullOrEmpty(shown))
+			line += " \"" + shown.Replace("\n", "\\n") + "\"";
+		ELVONEXTileController tile = t.GetComponent<ELVONEXTileController>();
+		if (tile != null)
+			line += " [" + tile.Player + "]";
+		ELVONEXSquadController squad = t.GetComponent<ELVONEXSquadController>();
+		if (squad != null)
+			line += " [" + squad.Player + ", " + squad.People.Count + " people]";
 		Console.WriteLine(line);
 		for (int i = 0; i < t.childCount; i++)
 			Show(t.GetChild(i), depth + 1);

@@ -303,6 +303,9 @@ public class ELVONEXIngameUI : MonoBehaviour
 
 	private void LeaveTo(string target)
 	{
+		// Leaving an unfinished online battle sends the abandon to the opponent.
+		if (ELVONEXWorldController.Get())
+			ELVONEXGameStateController.Get().UpdateStatisticsAfterBattle();
 		string sceneName = target;
 		if (target == "campaign_map")
 		{

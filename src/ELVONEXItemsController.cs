@@ -30,7 +30,8 @@ public class ELVONEXItemsController : MonoBehaviour
 	{
 		CollectButtons();
 		bool inBattle = !ELVONEXMainSetupPhaseController.Get();
-		if (inBattle) {
+		// Also during the setup phase: it counts the bar's stock and lets the player swap it.
+		{
 			foreach (ELVONEXAvailableItemInfoData itemInfo in AvailableItemsInBattle) {
 				if (itemInfo != null && itemInfo.ItemPrefab && itemInfo.BeginQuantity > 0 && !FindButton(itemInfo.ItemPrefab)) {
 					AddToBar(itemInfo.ItemPrefab, itemInfo.BeginQuantity, true);

@@ -2038,6 +2038,10 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 		WaitForOpponent = false;
 		if (IsGameStarted)
 		{
+			if (ELVONEXNetArmyController.Get() && ELVONEXNetArmyController.Get().MultiWaitingBox)
+			{
+				ELVONEXNetArmyController.Get().MultiWaitingBox.gameObject.SetActive(true);
+			}
 			BeginBattle();
 		}
 	}

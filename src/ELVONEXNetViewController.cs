@@ -176,6 +176,7 @@ public class ELVONEXNetViewController : MonoBehaviour
 			}
 			if (ELVONEXGameStateController.Get())
 			{
+				ELVONEXGameStateController.Get().WasUpdateStatisticsAfterBattle = true;
 				ELVONEXGameStateController.Get().UpdateScoreAfterOpponentAbandoned();
 			}
 			if (ELVONEXIngameUI.Get())

@@ -65,11 +65,12 @@ public class ELVONEXShopUI : MonoBehaviour
 	public bool CanBuySelectedItem()
 	{
 		ELVONEXCampaignState campaign = ELVONEXGameStateController.Get().CurrentCampaign;
-		return SelectedItem && campaign != null && SelectedItem.ShopItemState != null && SelectedItem.ShopItemState.AvailableQuantity > 0 && campaign.BeerCount >= SelectedItem.Price;
+		return SelectedItem && campaign != null && campaign.BeerCount >= SelectedItem.Price;
 	}
 
 	/// <summary>
-	/// Buys one of the selected item; refused when it is out of stock or the beer is short.
+	/// Buys one of the selected item; refused when the beer is short. Nothing in the game delivers
+	/// stock, so a delivered stock only counts down.
 	/// </summary>
 	public void OnBuyButtonClick()
 	{
@@ -81,7 +82,8 @@ public class ELVONEXShopUI : MonoBehaviour
 
 		ELVONEXCampaignState campaign = ELVONEXGameStateController.Get().CurrentCampaign;
 		campaign.BeerCount -= SelectedItem.Price;
-		SelectedItem.ShopItemState.AvailableQuantity--;
+		if (SelectedItem.ShopItemState != null && SelectedItem.ShopItemState.AvailableQuantity > 0)
+			SelectedItem.ShopItemState.AvailableQuantity--;
 
 		ELVONEXMyItemState myItem = ELVONEXShopController.Get().AddItemToMyAssortment(SelectedItem.NameID, 1);
 		if (myItem != null)

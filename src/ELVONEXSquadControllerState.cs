@@ -644,7 +644,7 @@ public partial class ELVONEXSquadController
 		}
 		ELVONEXSquadController mover = SplitOff(PeopleToSend > 0f ? Mathf.Min(PeopleToSend, total) : total);
 		if (overrideTask) mover.AITask = task;
-		mover.StepToNextTile();
+		mover.StepToNextTile(NetID);
 		if (PeopleHPSum + InactivePeopleHPSum <= 0.0001f) {
 			// Kept a moment so the new squad's ranged attack can take over its timers in Start.
 			RemoveSquad(0.1f);
@@ -701,9 +701,9 @@ public partial class ELVONEXSquadController
 
 	/// <summary>
 	/// The squad moves to the next tile of the path at once; its people walk there and become
-	/// active as they arrive.
+	/// active as they arrive. Online, a step of this side's squad is sent from sourceNetID.
 	/// </summary>
-	void StepToNextTile()
+	void StepToNextTile(int sourceNetID)
 	{
 		ELVONEXTileController nextTile = null;
 		while (Path.Count > 0 && (!nextTile || nextTile == MyTile)) {
@@ -730,6 +730,9 @@ public partial class ELVONEXSquadController
 			person.BeginMove(position + person.MoveOffset);
 		}
 		UpdateHPSum();
+		if (ELVONEXNetArmyController.Get() && Player != ELVONEXNetArmyController.Get().Player) {
+			ELVONEXNetArmyController.Get().MoveSquad(sourceNetID, NetID, position, InactivePeopleHPSum);
+		}
 
 		int reached = -1;
 		for (int i = 0; i < DrawPath.Count; ++i) {
@@ -761,7 +764,7 @@ public partial class ELVONEXSquadController
 		WaitForTileSeizure = MustSeizeBeforeLeaving(ELVONEXWorldController.Get().GetTileControllerAt((Vector3)Path[0]));
 		if (WaitForTileSeizure) return;
 		if (HasDeparted) {
-			StepToNextTile();
+			StepToNextTile(NetID);
 		}
 		else {
 			MoveAlongPath(false, AITask);

@@ -170,6 +170,10 @@ public class ELVONEXWorldController : MonoBehaviour
 	{
 		m_Instance = this;
 		FindSceneControllers();
+		// Before the scene's other Awakes: the shop reads the campaign in its Awake.
+		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
+		if (gsc && gsc.CurrentCampaign == null)
+			gsc.UpdateCurrentCampaign();
 	}
 
 	private void FindSceneControllers()
@@ -194,8 +198,6 @@ public class ELVONEXWorldController : MonoBehaviour
 		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
 		if (!gsc)
 			return;
-		if (gsc.CurrentCampaign == null)
-			gsc.UpdateCurrentCampaign();
 		if (IsStoryMap)
 			return;
 

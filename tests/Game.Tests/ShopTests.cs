@@ -1,0 +1,66 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class ShopTests : GameTest
+{
+	// The first campaign's map as the game opens it once its first battle is won.
+	static ELVONEXCampaignState EnterMap()
+	{
+		Load("main_menu");
+		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
+		gsc.UpdateCurrentCampaign("campaign_map");
+		gsc.CurrentCampaign.VisitedBattles.Add(new ELVONEXBattleState { NameID = "battle_1", WasWon = true });
+		gsc.LoadCampaign("campaign_map");
+		EngineHost.Frames(60);
+		return gsc.CurrentCampaign;
+	}
+
+	static void Click(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		Assert.NotNull(go);
+		ExecuteEvents.ExecuteHierarchy(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		EngineHost.Frame();
+	}
+
+	[Fact]
+	public void BuyingPaysBeerAndIsRefusedWhenTheBeerIsShort()
+	{
+		ELVONEXCampaignState campaign = EnterMap();
+		Assert.Equal(20, campaign.BeerCount);
+
+		Click("Canvas/GamePanel/Shop");
+		Click("Canvas/ShopPanel/Pages/support_page/tent");
+		Assert.Equal("Tent", GameObject.Find("Canvas/ShopPanel/BuyingPanel/Name").GetComponent<Text>().text);
+		Click("Canvas/ShopPanel/BuyingPanel/Buy");
+		Assert.Equal(10, campaign.BeerCount);
+		Assert.Equal(1, ELVONEXShopController.Get().GetItemFromMyAssortment("tent").Quantity);
+
+		Click("Canvas/ShopPanel/traps_tab");
+		Click("Canvas/ShopPanel/Pages/traps_page/landmine");
+		Assert.False(ELVONEXShopUI.Get().BuyingPanelBuyButton.interactable);
+		Click("Canvas/ShopPanel/BuyingPanel/Buy");
+		Assert.Equal(10, campaign.BeerCount);
+		Assert.Null(ELVONEXShopController.Get().GetItemFromMyAssortment("landmine"));
+	}
+
+	[Fact]
+	public void AccountTurnsPremiumOnlyWhenTheStoreHoldsTheBalance()
+	{
+		EnterMap();
+		GameObject premiumButton = GameObject.Find("Canvas/GamePanel/Premium");
+		Click("Canvas/GamePanel/Premium");
+		Click("Canvas/PremiumSummary/Buy");
+		EngineHost.Frames(200);
+		Assert.True(ELVONEXGameStateController.Get().IsFreeAccount());
+		Assert.True(premiumButton.activeSelf);
+
+		Soomla.Store.StoreInventory.SetBalanceForTest("premium_status_ID", 1);
+		EngineHost.Frames(200);
+		Assert.True(ELVONEXGameStateController.Get().IsPremiumAccount());
+		Assert.False(premiumButton.activeSelf);
+		Assert.True(GameObject.Find("Canvas/GamePanel/PremiumBadge").activeSelf);
+	}
+}

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityStandardAssets.ImageEffects;
+using Xunit;
+
+public class StoryMapTests : GameTest
+{
+	// The campaign's map as the game opens it once the first battle is won.
+	static void EnterMap()
+	{
+		Load("main_menu");
+		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
+		gsc.UpdateCurrentCampaign("campaign_map");
+		gsc.CurrentCampaign.VisitedBattles.Add(new ELVONEXBattleState { NameID = "battle_1", WasWon = true });
+		gsc.LoadCampaign("campaign_map");
+		EngineHost.Frames(60);
+	}
+
+	static List<Vector3> Path(Vector3 from, Vector3 to)
+	{
+		ELVONEXWorldController world = ELVONEXWorldController.Get();
+		var evaluator = new ELVONEXFindPathCostEvaluatorForStoryMap { Squad = world.StoryMapController.CurrentSquad };
+		return world.WalkingGraph.FindPath(world.CalculateIndexOfPositon(from), world.CalculateIndexOfPositon(to), ELVONEX_PLAYER.PLAYER1, 1f, evaluator, 0f)
+			.Select(step => step.Vertex.Position).ToList();
+	}
+
+	[Fact]
+	public void SquadWalksOnlyTheMarkedPathAndOpenBattles()
+	{
+		EnterMap();
+		Vector3 start = new Vector3(-3, 0, 0);
+		Assert.True(ELVONEXWorldController.IsStoryMap);
+		Assert.Equal(start, ELVONEXWorldController.Get().StoryMapController.CurrentSquad.transform.position);
+
+		// Steps cost their own length: the straight way, not the equally long diagonal trail.
+		Assert.Equal(new List<Vector3> { new Vector3(-2, 0, 0), new Vector3(-1, 0, 0) }, Path(start, new Vector3(-1, 0, 0)));
+		Assert.Empty(Path(start, new Vector3(-3, 1, 0)));
+
+		// A closed battle blocks its tile: the squad goes round by the trail, or can't reach it at all.
+		GameObject.Find("World/battle_1").SetActive(false);
+		List<Vector3> around = Path(start, new Vector3(1, 0, 0));
+		Assert.Contains(new Vector3(0, -1, 0), around);
+		Assert.DoesNotContain(new Vector3(0, 0, 0), around);
+		GameObject.Find("World/battle_2").SetActive(false);
+		Assert.Empty(Path(start, new Vector3(4, 0, 0)));
+	}
+
+	[Fact]
+	public void PostProcessSwitcherShowsTheCurrentSet()
+	{
+		EnterMap();
+		var switcher = Object.FindObjectOfType<ELVONEXPostProcessSwitcher>();
+		GameObject sun = switcher.PostProcessSets[0].ObjectsToShow[0], rain = switcher.PostProcessSets[1].ObjectsToShow[0];
+		PostEffectsBase[] effects = Camera.main.GetComponents<PostEffectsBase>();
+		Assert.True(rain.activeSelf && effects[1].enabled);
+		Assert.False(sun.activeSelf || effects[0].enabled);
+
+		switcher.CurrrentPostProcessSetID = "sunny_day";
+		EngineHost.Frame();
+		Assert.True(sun.activeSelf && effects[0].enabled);
+		Assert.False(rain.activeSelf || effects[1].enabled);
+
+		// With rain off in the settings, a switcher asked for rain shows the sunny day.
+		switcher.CurrrentPostProcessSetID = "rain";
+		EngineHost.Frame();
+		ELVONEXMainConfig.Get().GraphicsSettings.RainEnabled = false;
+		var second = new GameObject("PostProcess2").AddComponent<ELVONEXPostProcessSwitcher>();
+		second.PostProcessSets = switcher.PostProcessSets;
+		second.CurrrentPostProcessSetID = "rain";
+		EngineHost.Frame();
+		Assert.True(sun.activeSelf && effects[0].enabled);
+		Assert.False(rain.activeSelf);
+	}
+}
