@@ -27,7 +27,6 @@ public static class BattlePrefabs
 
 		var portal = Item("Portal", "portal", 2).AddComponent<ELVONEXPortalItemController>();
 		portal.CurrentPairColorID = -1;
-		portal.ShrinkSounds = new AudioClip[0];
 		for (int i = 0; i < 2; i++)
 			portal.PairColors.Add(new ELVONEXPortalItemController.PairColor { LightColor = Color.white, AnimationGroupID = "pair" + i });
 		Item("Booze", "booze", 1).AddComponent<ELVONEXBoozeItemController>();
@@ -183,7 +182,7 @@ public static class BattlePrefabs
 		ShopItem(squads, "warriors", "Warriors", 5);
 		ShopItem(squads, "archers", "Archers", 8);
 		var items = Category(go, "Items", "items_category");
-		foreach (string id in new[] { "tent", "portal", "booze", "smokescreen", "landmine" })
+		foreach (string id in new[] { "portal", "booze", "tent", "smokescreen", "landmine" })
 			ShopItem(items, id, char.ToUpper(id[0]) + id.Substring(1), 3);
 	}
 

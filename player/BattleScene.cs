@@ -1,7 +1,6 @@
 // The battle scenes, one builder: the board (tiles, owners, setup slots, the enemy's standing army),
 // the world with its sides, the camera, the shop, the battle HUD with the item bars and the setup
 // phase with its UI, the dialogue panel, hints and the level's free items.
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -42,8 +41,6 @@ public static class BattleScene
 		worldObject.AddComponent<CYEAIArmyController>().Player = ELVONEX_PLAYER.PLAYER2;
 		Object.Instantiate(SceneKit.Prefab("Shop")).name = "Shop";
 		new GameObject("Mission").AddComponent<ELVONEXMissionController>();
-		if (multi)
-			new GameObject("NetController").AddComponent<ELVONEXNetController>();
 
 		GameObject tiles = SceneKit.Child(worldObject, "Tiles");
 		for (int x = 0; x < width; x++)
@@ -84,7 +81,7 @@ public static class BattleScene
 			Squad(world, "Warriors", right - 1, 1, ELVONEX_PLAYER.PLAYER2, 10);
 		}
 
-		var hud = Panel(canvas, "HUD", Screen.width / 2, Screen.height / 2);
+		var hud = Panel(canvas, "HUD", 0, 0);
 		((RectTransform)hud.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
 		var ui = hud.AddComponent<ELVONEXIngameUI>();
 		ui.GamePanel = Panel(hud, "GamePanel", 0, 0);
@@ -141,9 +138,14 @@ public static class BattleScene
 			Hint(tutorial, "TutorialHint", "Tutorial: drag a squad onto an enemy tile to seize it.", 400, false);
 		}
 
+		var loading = SceneKit.Add<ELVONEXInGameUIInstantiator>(canvas, "LoadingScreenSpawner");
+		loading.ObjectPrefab = SceneKit.Prefab("LoadingScreenUI");
+		loading.RequiredType = "ELVONEXLoadingScreenUI";
+		loading.SetSameParent = true;
+
 		var dialogue = new GameObject("Dialogue").AddComponent<ELVONEXDialogueUI>();
 		dialogue.transform.SetParent(canvas.transform, false);
-		dialogue.DialoguePanel = Panel(dialogue.gameObject, "DialoguePanel", 640, 200, false);
+		dialogue.DialoguePanel = Panel(dialogue.gameObject, "DialoguePanel", 0, -160, false);
 		dialogue.DialogueText = SceneKit.Label(dialogue.DialoguePanel, "Text");
 		dialogue.PanelButton = Button(dialogue.DialoguePanel, "Panel", null, 0, 0).GetComponent<Button>();
 		dialogue.CloseButton = Button(dialogue.DialoguePanel, "Close", "Close", 150, 0).GetComponent<Button>();

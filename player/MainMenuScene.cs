@@ -74,11 +74,13 @@ public static class MainMenuScene
 		return panel;
 	}
 
-	// Buttons stand in a column, 100 px apart, so the UI navigation finds the one below or above.
+	// Buttons stand in a column, 100 px apart, so the UI navigation finds the one below or above;
+	// their label is the term "Menu/<name>" where Terms.tsv has it.
 	static Button Row(GameObject parent, string name, string text, int row)
 	{
 		Button button = SceneKit.Button(parent, name, text);
 		((RectTransform)button.transform).anchoredPosition = new Vector2(0, 250 - 100 * row);
+		button.GetComponentInChildren<Text>().gameObject.AddComponent<I2.Loc.Localize>().Term = "Menu/" + name;
 		return button;
 	}
 

@@ -194,7 +194,7 @@ public static class StoryMapScene
 		ui.ShopButton = At(SceneKit.Button(ui.GamePanel, "Shop", "Shop"), -440, 300);
 		Button premiumButton = At(SceneKit.Button(ui.GamePanel, "Premium", "Premium"), -320, 300);
 		premiumButton.gameObject.AddComponent<ELVONEXToggleByAccountStatus>().ShowOnAccountStatus = ELVONEXGameStateController.AccountStatuses.FREE;
-		GameObject badge = SceneKit.Label(ui.GamePanel, "PremiumBadge", "Premium account").gameObject;
+		GameObject badge = At(SceneKit.Label(ui.GamePanel, "PremiumBadge", "Premium account"), -320, 300).gameObject;
 		badge.AddComponent<ELVONEXToggleByAccountStatus>().ShowOnAccountStatus = ELVONEXGameStateController.AccountStatuses.PREMIUM;
 
 		ui.PausePanel = Panel(canvas, "PausePanel", false, true);

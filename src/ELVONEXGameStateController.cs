@@ -929,7 +929,15 @@ public class ELVONEXGameStateController : MonoBehaviour {
                         }
 
                         string saveStr = System.Text.Encoding.Default.GetString(oldBytes);
-                        State = GetGameStateFromString(saveStr, stream);
+                        // An unreadable save leaves State null, so a new state is created below.
+                        try
+                        {
+                            State = GetGameStateFromString(saveStr, stream);
+                        }
+                        catch (Exception e)
+                        {
+                            Debug.LogError("Can't read save file: " + e.Message);
+                        }
 
                         if (StateLoadAndSaveLog)
                         {

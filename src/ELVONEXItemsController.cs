@@ -30,7 +30,7 @@ public class ELVONEXItemsController : MonoBehaviour
 	{
 		CollectButtons();
 		bool inBattle = !ELVONEXMainSetupPhaseController.Get();
-		// Also during the setup phase: it counts the bar's stock and lets the player swap it.
+		// Stocked during the setup phase too: the setup controller counts and swaps what the bar holds.
 		{
 			foreach (ELVONEXAvailableItemInfoData itemInfo in AvailableItemsInBattle) {
 				if (itemInfo != null && itemInfo.ItemPrefab && itemInfo.BeginQuantity > 0 && !FindButton(itemInfo.ItemPrefab)) {

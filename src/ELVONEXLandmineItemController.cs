@@ -46,7 +46,10 @@ public class ELVONEXLandmineItemController : MonoBehaviour
 		ELVONEXTileController tile = ELVONEXWorldController.Get().GetTileControllerAt(transform.position);
 		if (tile) {
 			foreach (ELVONEXSquadController squad in new List<ELVONEXSquadController>(tile.SquadsList)) {
-				if (squad.Player != HelperItem.OwnerPlayer) squad.KillPeople(KillCount, KillCount, false, true, squad.transform.position - transform.position);
+				if (squad.Player != HelperItem.OwnerPlayer) {
+					squad.KillPeople(KillCount, KillCount, false, true, squad.transform.position - transform.position);
+					ELVONEXPadController.VibrateController(squad.Player, transform.position);
+				}
 			}
 		}
 		if (ExplosionEffectPrefab) Instantiate(ExplosionEffectPrefab, transform.position, Quaternion.identity);

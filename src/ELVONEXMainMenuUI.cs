@@ -286,6 +286,9 @@ public class ELVONEXMainMenuUI : MonoBehaviour
 		if (MultiBattles.Count == 0 || !MultiBattles[MultiBattleIndex])
 			return;
 
+		// As for a campaign, the last session is closed first, so its abandon flags are cleared.
+		if (ELVONEXNetController.Get())
+			ELVONEXNetController.Get().Disconnect();
 		PhotonNetwork.offlineMode = !IsOnlineMulti;
 		Time.timeScale = ELVONEXMainConfig.Get().GameplaySettings.GameSpeed;
 		string sceneName = MultiBattles[MultiBattleIndex].name;

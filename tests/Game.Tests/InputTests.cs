@@ -29,20 +29,21 @@ public class InputTests : GameTest
 		EngineHost.Frame();
 	}
 
-	// The multiplayer battle against the AI, its setup phase over: PLAYER1's squad stands on tile 1,2.
-	static ELVONEXIngameUI StartVersusAIBattle()
+	// The multiplayer battle against the AI in its setup phase: PLAYER1's squad stands on tile 1,2.
+	static void EnterVersusAIBattle()
 	{
 		Click("Canvas/MainPanel/Multiplayer");
 		Click("Canvas/MultiChooseModePanel/Content/VersusAI");
 		Click("Canvas/MultiChooseBattlePanel/Play");
 		EngineHost.Frames(120);
-		ELVONEXIngameUI ui = ELVONEXIngameUI.Get();
-		ui.HidePrepareSlpash();
-		ELVONEXHintBox.GetCurrentHintBox().HideBox();
+	}
+
+	static void StartBattle()
+	{
+		ELVONEXIngameUI.Get().HidePrepareSlpash();
 		ELVONEXMainSetupPhaseController.Get().ReadyAndStart(true);
 		EngineHost.Frames(10);
 		Assert.True(ELVONEXMainSetupPhaseController.Get().IsGameStarted);
-		return ui;
 	}
 
 	[Fact]
@@ -60,7 +61,13 @@ public class InputTests : GameTest
 		Assert.Null(menu.CurrentPanel);
 
 		EngineHost.Platform = RuntimePlatform.LinuxPlayer;
-		ELVONEXIngameUI ui = StartVersusAIBattle();
+		EnterVersusAIBattle();
+		ELVONEXHintBox hint = ELVONEXHintBox.GetCurrentHintBox();
+		Press(KeyCode.Escape);
+		Assert.False(hint.IsHintBoxActive());
+		Assert.Null(ELVONEXGenericMessageBox.GetCurrentMessageBox());
+		StartBattle();
+		ELVONEXIngameUI ui = ELVONEXIngameUI.Get();
 		Press(KeyCode.Escape);
 		Assert.True(ui.IsPausePanelActive());
 		Assert.Equal(0f, Time.timeScale);
@@ -75,12 +82,13 @@ public class InputTests : GameTest
 	{
 		EngineHost.Platform = RuntimePlatform.PS4;
 		Load("main_menu");
-		StartVersusAIBattle();
+		EnterVersusAIBattle();
+		StartBattle();
 		var pad = (ELVONEXPadController)ELVONEXWorldController.Get().GetHumanArmyController(ELVONEX_PLAYER.PLAYER1).InputController;
 		ELVONEXSquadController squad = ELVONEXWorldController.Get().AllSquads.Single(s => s.Player == ELVONEX_PLAYER.PLAYER1);
 		Vector2 start = Camera.main.WorldToScreenPoint(squad.transform.position);
 
-		// the first press hides the mouse cursor, which shows the pad's
+		// the first press hides the mouse cursor; from then on the pad's shows
 		Pad("ButtonLB");
 		Pad("ButtonLB");
 		Assert.Equal(start, pad.SnappedCursorPosition);

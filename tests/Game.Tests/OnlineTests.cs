@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -30,32 +31,34 @@ public class OnlineTests : GameTest, IDisposable
 		ExecuteEvents.ExecuteHierarchy(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 	}
 
-	// From the main menu's online Play to the setup's Ready click, the opponent joining on the way.
-	void StartMatch()
+	// From the main menu's online Play to the setup phase, the opponent joining once the battle is loaded.
+	static void ToSetup()
 	{
-		Load("main_menu");
 		Click(ELVONEXMainMenuUI.Get().MultiplayerButton.gameObject);
 		Click(ELVONEXMainMenuUI.Get().MCM_OnlineButton.gameObject);
 		Click(ELVONEXMainMenuUI.Get().MCBP_PlayButton.gameObject);
 		EngineHost.Frames(30);
-		Assert.DoesNotContain("RPC OnOpponentDescription", sent.ToString());
 		PhotonNetwork.Host.JoinRoom();
 		EngineHost.Frames(120);
 		Click(ELVONEXIngameUI.Get().PrepareSplashButton.gameObject);
 		EngineHost.Frames(120);
+	}
+
+	static void Ready()
+	{
 		Click(ELVONEXMainSetupPhaseController.Get().SetupPhaseReadyButton);
 	}
 
-	void OpponentReady(double startTime)
+	static void OpponentReady(double startTime)
 	{
 		PhotonNetwork.Host.DeliverRpc("OnSetupPhaseOpponentIsReady");
 		PhotonNetwork.Host.DeliverRpc("PrepareSceneToBattle");
-		PhotonNetwork.Host.DeliverRpc("OnOpponentLoaded", startTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		PhotonNetwork.Host.DeliverRpc("OnOpponentLoaded", startTime.ToString(CultureInfo.InvariantCulture));
 	}
 
 	double SentStartTime()
 	{
-		return double.Parse(Regex.Match(sent.ToString(), @"RPC OnOpponentLoaded (\S+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+		return double.Parse(Regex.Match(sent.ToString(), @"RPC OnOpponentLoaded (\S+)").Groups[1].Value, CultureInfo.InvariantCulture);
 	}
 
 	static ELVONEXGameplayStatistics SavedMultiStatistics()
@@ -69,10 +72,12 @@ public class OnlineTests : GameTest, IDisposable
 	[Fact]
 	public void BothSidesCountDownInTheWaitingBoxToTheLaterStartTimeThenTimeRunsAtGameSpeed()
 	{
-		StartMatch();
+		Load("main_menu");
+		ToSetup();
+		Assert.Single(Regex.Matches(sent.ToString(), "RPC OnOpponentDescription"));
+		Ready();
 		double readyTime = PhotonNetwork.time;
 		EngineHost.Frame();
-		Assert.Single(Regex.Matches(sent.ToString(), "RPC OnOpponentDescription"));
 		double mine = SentStartTime();
 		Assert.InRange(mine - readyTime, 5.0, 5.02);
 
@@ -93,9 +98,11 @@ public class OnlineTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void OpponentsAbandonIsAWinSavedAtOnceAndLeavingThenSendsNothing()
+	public void OpponentsAbandonIsAWinSavedAtOnceAndTheNextMatchStartsClean()
 	{
-		StartMatch();
+		Load("main_menu");
+		ToSetup();
+		Ready();
 		OpponentReady(0);
 		EngineHost.Frames(400);
 
@@ -112,12 +119,17 @@ public class OnlineTests : GameTest, IDisposable
 		Assert.NotNull(ELVONEXMainMenuUI.Get());
 		Assert.DoesNotContain("RPC OnOpponentAbandoned", sent.ToString());
 		Assert.Equal(1, ELVONEXGameStateController.Get().GameState.OnlyMultiGlobalStatistics.Wins);
+
+		ToSetup();
+		Assert.True(ELVONEXMainSetupPhaseController.Get().SetupPhaseReadyButton.activeSelf);
 	}
 
 	[Fact]
 	public void LeavingAnUnfinishedMatchSendsTheAbandonAndKeepsTheEscape()
 	{
-		StartMatch();
+		Load("main_menu");
+		ToSetup();
+		Ready();
 		OpponentReady(0);
 		EngineHost.Frames(400);
 

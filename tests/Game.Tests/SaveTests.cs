@@ -7,11 +7,6 @@ using Xunit;
 
 public class SaveTests : GameTest
 {
-	public SaveTests()
-	{
-		Directory.CreateDirectory(SaveRoot);
-	}
-
 	static void Restart()
 	{
 		EngineHost.Reset();
@@ -43,6 +38,13 @@ public class SaveTests : GameTest
 		Assert.Equal("Zed", ELVONEXMainMenuUI.Get().NickNameInputField.text);
 		Assert.False(state.IsStartFromMap);
 		Assert.True(state.CanShowGoalsOnStart);
+
+		var debugCopy = new ELVONEXGameState();
+		debugCopy.GlobalStatistics.Wins = 5;
+		ELVONEXGameStateController.Get().StateToMerge = debugCopy;
+		ELVONEXGameStateController.Get().DoMerge = true;
+		EngineHost.Frame();
+		Assert.Contains("<Wins>5</Wins>", Encoding.Default.GetString(Convert.FromBase64String(File.ReadAllText(file))));
 	}
 
 	[Fact]
@@ -64,6 +66,47 @@ public class SaveTests : GameTest
 		Assert.Equal(0, loaded.OnlyMultiGlobalStatistics.Wins);
 		Assert.Equal(0, loaded.CurrentMultiHighScore);
 		Assert.Equal(7, loaded.VisitedCampaigns.Find(c => c.NameID == "campaign_map").BeerCount);
+	}
+
+	[Fact]
+	public void OnAndroidTheCloudCopyIsMergedAtStartUploadedAndClearedByReset()
+	{
+		EngineHost.Platform = RuntimePlatform.Android;
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(SaveRoot, "files"));
+		string cloudFile = Path.Combine(SaveRoot, "cloud", "save.txt");
+		Directory.CreateDirectory(Path.GetDirectoryName(cloudFile));
+		var cloud = new ELVONEXGameState();
+		cloud.GlobalStatistics.Wins = 3;
+		cloud.VisitedCampaigns.Add(new ELVONEXCampaignState { NameID = "campaign_map_2", IsUnlocked = true });
+		var xml = new StringWriter();
+		new System.Xml.Serialization.XmlSerializer(typeof(ELVONEXGameState)).Serialize(xml, cloud);
+		File.WriteAllText(cloudFile, xml.ToString().Replace('"', '|'));
+		string folder = Trollpants.CloudOnce.Cloud.Host.Folder;
+		Trollpants.CloudOnce.Cloud.Host.Folder = Path.GetDirectoryName(cloudFile);
+		Trollpants.CloudOnce.Cloud.Host.SignedIn = true;
+		try
+		{
+			Load("main_menu");
+
+			ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
+			Assert.Equal(3, gsc.GameState.GlobalStatistics.Wins);
+			Assert.True(gsc.GameState.VisitedCampaigns.Find(c => c.NameID == "campaign_map_2").IsUnlocked);
+			Assert.Equal("Player", ELVONEXMainMenuUI.Get().NickNameInputField.text);
+			string uploaded = Encoding.Default.GetString(Convert.FromBase64String(File.ReadAllText(cloudFile)));
+			Assert.Contains("<PlayerName>Player</PlayerName>", uploaded);
+
+			string local = Path.Combine(gsc.GetSaveDir(), "save");
+			Assert.True(File.Exists(local));
+			Assert.True(gsc.ResetGame());
+			Assert.False(File.Exists(local));
+			Assert.DoesNotContain("campaign_map_2", Encoding.Default.GetString(Convert.FromBase64String(File.ReadAllText(cloudFile))));
+		}
+		finally
+		{
+			EngineHost.Reset();
+			Trollpants.CloudOnce.Cloud.Host.SignedIn = false;
+			Trollpants.CloudOnce.Cloud.Host.Folder = folder;
+		}
 	}
 
 	[Fact]

@@ -76,6 +76,17 @@ public class SetupPhaseTests : GameTest
 	}
 
 	[Fact]
+	public void LastBattlesItemOrderRefillsTheBar()
+	{
+		Load("battle_2");
+		ELVONEXGameStateController.Get().GameState.LastChoosedItems.AddRange(new[] { "landmine", "portal", "tent" });
+		Load("battle_2");
+
+		var bar = ELVONEXIngameUI.Get().ItemsControllerForPlayer1.GetComponentsInChildren<ELVONEXInventoryItemController>();
+		Assert.Equal(new[] { "Landmine", "Portal", "Tent" }, bar.Select(b => b.ItemPrefab.name));
+	}
+
+	[Fact]
 	public void HotSeatFirstReadyHandsOverToPlayer2()
 	{
 		ELVONEXGameStateController.LocalMultiplayerState = ELVONEXGameStateController.LocalMultiplayerStates.VersusHuman;
