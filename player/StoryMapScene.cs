@@ -19,7 +19,6 @@ public static class StoryMapScene
 
 	public static void Register()
 	{
-		PlatformPrefab();
 		LoadingScreenPrefab();
 		foreach (string map in CampaignBattles.Keys)
 		{
@@ -28,21 +27,9 @@ public static class StoryMapScene
 		}
 	}
 
-	// Persistent platform services (store and ads), spawned once by the map's singleton instantiator.
-	static void PlatformPrefab()
-	{
-		if (SceneKit.Prefab("PlatformController"))
-			return;
-		var platform = SceneKit.NewPrefab("PlatformController").AddComponent<ELVONEXPlatformController>();
-		platform.SoomlaEnabled = true;
-		platform.AdsEnabled = true;
-		platform.UILockerPrefab = SceneKit.Prefab("UILocker");
-	}
-
+	// The scenes' loading screen, spawned once per scene under its canvas.
 	static void LoadingScreenPrefab()
 	{
-		if (SceneKit.Prefab("LoadingScreenUI"))
-			return;
 		GameObject root = SceneKit.NewPrefab("LoadingScreenUI");
 		Stretch(root.AddComponent<RectTransform>());
 		var loading = root.AddComponent<ELVONEXLoadingScreenUI>();
@@ -56,6 +43,7 @@ public static class StoryMapScene
 		GameObject canvas = SceneKit.Common();
 		string[] battles = CampaignBattles[map];
 
+		// Persistent platform services (store and ads): the prefab is spawned unless one already lives.
 		var spawner = SceneKit.Add<ELVONEXSingletonObjectInstantiator>(null, "PlatformSpawner");
 		spawner.ObjectPrefab = SceneKit.Prefab("PlatformController");
 		spawner.RequiredType = "ELVONEXPlatformController";

@@ -38,6 +38,8 @@ namespace UnityEngine
 
 		// Other stand-ins clear their own static state here (EventSystem.current, Selectable.allSelectables, ...).
 		internal static Action Resetting;
+		// Called at the end of every frame, for stand-ins that finish something over time.
+		internal static Action FrameEnded;
 
 		public static void Reset()
 		{
@@ -128,6 +130,8 @@ namespace UnityEngine
 					Message(b, "LateUpdate");
 			RunCoroutines(true);
 			RunDestroys();
+			if (FrameEnded != null)
+				FrameEnded();
 			Input.EndFrame();
 			Time.EndFrame();
 			if (quitPending)

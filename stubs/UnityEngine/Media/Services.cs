@@ -1,5 +1,5 @@
-// Stands in for UnityEngine.Analytics (events are only logged), UnityEngine.Advertisements (an ad stand-in: no ad is ever shown;
-// IsReady reports the static `ready` setting, false unless a host or test sets it; Show finishes at once and calls the
+// Stands in for UnityEngine.Analytics (events are only logged), UnityEngine.Advertisements (an ad stand-in: no picture is ever shown;
+// IsReady reports the static `ready` setting, false unless a host or test sets it; a shown ad plays for a second, then calls the
 // resultCallback with Finished), UnityEngine.SocialPlatforms (the interfaces src names) and UnityEngine.Profiling (no-ops).
 using System;
 using System.Collections.Generic;
@@ -42,11 +42,26 @@ namespace UnityEngine.Advertisements
 	{
 		public static bool ready;
 
-		static Advertisement() { EngineHost.Resetting += () => ready = false; }
+		// A shown ad plays for one second of unscaled time, then reports Finished.
+		static float showingUntil;
+		static Action<ShowResult> finished;
+
+		static Advertisement()
+		{
+			EngineHost.Resetting += () => { ready = false; showingUntil = 0; finished = null; };
+			EngineHost.FrameEnded += () =>
+			{
+				if (isShowing || finished == null)
+					return;
+				Action<ShowResult> callback = finished;
+				finished = null;
+				callback(ShowResult.Finished);
+			};
+		}
 
 		public static bool isSupported { get { return true; } }
 		public static bool isInitialized { get; private set; }
-		public static bool isShowing { get { return false; } }
+		public static bool isShowing { get { return Time.unscaledTime < showingUntil; } }
 
 		public static void Initialize(string gameId, bool testMode = false) { isInitialized = true; }
 		public static bool IsReady() { return ready; }
@@ -57,8 +72,8 @@ namespace UnityEngine.Advertisements
 		public static void Show(string placementId, ShowOptions showOptions = null)
 		{
 			Debug.Log("Advertisement.Show " + placementId);
-			if (showOptions != null && showOptions.resultCallback != null)
-				showOptions.resultCallback(ShowResult.Finished);
+			showingUntil = Time.unscaledTime + 1f;
+			finished = showOptions != null ? showOptions.resultCallback : null;
 		}
 	}
 }
