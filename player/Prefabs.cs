@@ -37,8 +37,8 @@ public static class Prefabs
 		var list = root.AddComponent<ELVONEXCampaignsList>();
 		controller.CampaignsList = list;
 
-		var first = Campaign(list, "campaign_map", "battle_1", "battle_2");
-		var second = Campaign(list, "campaign_map_2", "battle_3");
+		var first = Campaign(list, "campaign_part1", "battle_1", "battle_2");
+		var second = Campaign(list, "campaign_part2", "battle_3");
 		second.RequiredWinBattleToUnlock = first.GetComponent<ELVONEXBattlesList>().Battles[1];
 		var multi = SceneKit.Add<ELVONEXBattleDescription>(root, "multi_battle");
 		list.LocalMultiBattles.Add(multi);

@@ -1,4 +1,4 @@
-// The campaigns' story maps ("campaign_map", "campaign_map_2"), built by one builder: the map tiles and
+// The campaigns' story maps ("campaign_part1", "campaign_part2"), built by one builder: the map tiles and
 // their marked path, the campaign's battles, the campaign squad, the story-map UI with its panels, the
 // shop and the premium offer, and the scene components (image-effect sets, music, singletons, moved objects).
 using System.Collections.Generic;
@@ -12,8 +12,8 @@ public static class StoryMapScene
 	// The squad starts at its west end; the campaign's battles stand on the path.
 	static readonly Dictionary<string, string[]> CampaignBattles = new Dictionary<string, string[]>
 	{
-		{ "campaign_map", new[] { "battle_1", "battle_2" } },
-		{ "campaign_map_2", new[] { "battle_3" } },
+		{ "campaign_part1", new[] { "battle_1", "battle_2" } },
+		{ "campaign_part2", new[] { "battle_3" } },
 	};
 	static readonly int[] BattleX = { 0, 4 };
 
@@ -86,13 +86,13 @@ public static class StoryMapScene
 		butterfly.AddComponent<SpriteRenderer>().sprite = SceneKit.Blank("butterfly");
 		butterfly.AddComponent<ELVONEXCircularAnimation>().CenterPosition = new Vector3(BattleX[0], 0.5f, 0);
 
-		PostProcess(map == "campaign_map" ? "rain" : "sunny_day");
+		PostProcess(map == "campaign_part1" ? "rain" : "sunny_day");
 		Music();
 		Shop();
 		UI(canvas);
 
 		// The end of the game: the last campaign's map opens on the epilogue once.
-		if (map == "campaign_map_2")
+		if (map == "campaign_part2")
 		{
 			GameObject epilogue = SceneKit.Child(null, "Epilogue");
 			var stuff = epilogue.AddComponent<ELVONEXStuffToShow>();

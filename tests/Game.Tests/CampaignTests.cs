@@ -52,7 +52,7 @@ public class CampaignTests : GameTest
 		Win(true);
 		ELVONEXIngameUI.Get().SuccessSplashCloseButton.onClick.Invoke();
 		EngineHost.Frames(40);
-		Assert.Equal("campaign_map", Application.loadedLevelName);
+		Assert.Equal("campaign_part1", Application.loadedLevelName);
 		EngineHost.Quit();
 
 		EngineHost.Reset();
@@ -61,7 +61,7 @@ public class CampaignTests : GameTest
 		Load("main_menu");
 		StartCampaign(0);
 		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
-		Assert.Equal("campaign_map", Application.loadedLevelName);
+		Assert.Equal("campaign_part1", Application.loadedLevelName);
 		Assert.True(gsc.CurrentCampaign.VisitedBattles.Single(b => b.NameID == "battle_1").WasWon);
 		Assert.Equal(1, gsc.GameState.GlobalStatistics.Wins);
 		Assert.False(gsc.CurrentCampaign.IsFinished);
@@ -71,6 +71,7 @@ public class CampaignTests : GameTest
 		Load("main_menu");
 		StartCampaign(0);
 		Assert.True(gsc.CurrentCampaign.IsFinished);
+		Assert.Contains("CENTER_OF_GENERIA", AchieveThat.Get().Achievements.Unlocked);
 		Load("main_menu");
 		StartCampaign(1);
 		Assert.Equal("battle_3", Application.loadedLevelName);
@@ -84,7 +85,7 @@ public class CampaignTests : GameTest
 		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
 		ELVONEXWorldController world = ELVONEXWorldController.Get();
 		ELVONEXGameplayStatistics battle = world.BattleState.Statistics, global = gsc.GameState.GlobalStatistics;
-		Assert.Equal("campaign_map", gsc.CurrentCampaign.NameID);
+		Assert.Equal("campaign_part1", gsc.CurrentCampaign.NameID);
 		Assert.Equal(1, battle.Visits);
 		Assert.Equal(1, global.Escapes);
 

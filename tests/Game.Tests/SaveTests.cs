@@ -52,7 +52,7 @@ public class SaveTests : GameTest
 	{
 		var state = new ELVONEXGameState { PlayerName = "Cheat", CurrentMultiHighScore = 99 };
 		state.OnlyMultiGlobalStatistics.Wins = 99;
-		state.VisitedCampaigns.Add(new ELVONEXCampaignState { NameID = "campaign_map", BeerCount = 7 });
+		state.VisitedCampaigns.Add(new ELVONEXCampaignState { NameID = "campaign_part1", BeerCount = 7 });
 		var xml = new StringWriter();
 		new System.Xml.Serialization.XmlSerializer(typeof(ELVONEXGameState)).Serialize(xml, state);
 		string dir = new GameObject().AddComponent<ELVONEXGameStateController>().GetSaveDir();
@@ -65,7 +65,7 @@ public class SaveTests : GameTest
 		Assert.Equal(string.Empty, loaded.PlayerName);
 		Assert.Equal(0, loaded.OnlyMultiGlobalStatistics.Wins);
 		Assert.Equal(0, loaded.CurrentMultiHighScore);
-		Assert.Equal(7, loaded.VisitedCampaigns.Find(c => c.NameID == "campaign_map").BeerCount);
+		Assert.Equal(7, loaded.VisitedCampaigns.Find(c => c.NameID == "campaign_part1").BeerCount);
 	}
 
 	[Fact]
@@ -77,7 +77,7 @@ public class SaveTests : GameTest
 		Directory.CreateDirectory(Path.GetDirectoryName(cloudFile));
 		var cloud = new ELVONEXGameState();
 		cloud.GlobalStatistics.Wins = 3;
-		cloud.VisitedCampaigns.Add(new ELVONEXCampaignState { NameID = "campaign_map_2", IsUnlocked = true });
+		cloud.VisitedCampaigns.Add(new ELVONEXCampaignState { NameID = "campaign_part2", IsUnlocked = true });
 		var xml = new StringWriter();
 		new System.Xml.Serialization.XmlSerializer(typeof(ELVONEXGameState)).Serialize(xml, cloud);
 		File.WriteAllText(cloudFile, xml.ToString().Replace('"', '|'));
@@ -90,7 +90,7 @@ public class SaveTests : GameTest
 
 			ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
 			Assert.Equal(3, gsc.GameState.GlobalStatistics.Wins);
-			Assert.True(gsc.GameState.VisitedCampaigns.Find(c => c.NameID == "campaign_map_2").IsUnlocked);
+			Assert.True(gsc.GameState.VisitedCampaigns.Find(c => c.NameID == "campaign_part2").IsUnlocked);
 			Assert.Equal("Player", ELVONEXMainMenuUI.Get().NickNameInputField.text);
 			string uploaded = Encoding.Default.GetString(Convert.FromBase64String(File.ReadAllText(cloudFile)));
 			Assert.Contains("<PlayerName>Player</PlayerName>", uploaded);
@@ -99,7 +99,7 @@ public class SaveTests : GameTest
 			Assert.True(File.Exists(local));
 			Assert.True(gsc.ResetGame());
 			Assert.False(File.Exists(local));
-			Assert.DoesNotContain("campaign_map_2", Encoding.Default.GetString(Convert.FromBase64String(File.ReadAllText(cloudFile))));
+			Assert.DoesNotContain("campaign_part2", Encoding.Default.GetString(Convert.FromBase64String(File.ReadAllText(cloudFile))));
 		}
 		finally
 		{
@@ -114,18 +114,18 @@ public class SaveTests : GameTest
 	{
 		var mine = new ELVONEXGameState { PlayerName = "Me" };
 		mine.GlobalStatistics.Wins = 1;
-		var myCampaign = new ELVONEXCampaignState { NameID = "campaign_map", BeerCount = 30 };
+		var myCampaign = new ELVONEXCampaignState { NameID = "campaign_part1", BeerCount = 30 };
 		myCampaign.VisitedBattles.Add(new ELVONEXBattleState { NameID = "battle_1" });
 		mine.VisitedCampaigns.Add(myCampaign);
 		mine.Achievements.Add(new ATAchievements.Achievement { ID = "PARTY_STARTER", CurrentSteps = 5 });
 
 		var cloud = new ELVONEXGameState { PlayerName = "Cloud", Language = "Polish" };
 		cloud.GlobalStatistics.Wins = 4;
-		var cloudCampaign = new ELVONEXCampaignState { NameID = "campaign_map", IsUnlocked = true, IsFinished = true, BeerCount = 10 };
+		var cloudCampaign = new ELVONEXCampaignState { NameID = "campaign_part1", IsUnlocked = true, IsFinished = true, BeerCount = 10 };
 		cloudCampaign.VisitedBattles.Add(new ELVONEXBattleState { NameID = "battle_1", WasWon = true, IsJustWon = true });
 		cloudCampaign.VisitedBattles.Add(new ELVONEXBattleState { NameID = "battle_2" });
 		cloud.VisitedCampaigns.Add(cloudCampaign);
-		cloud.VisitedCampaigns.Add(new ELVONEXCampaignState { NameID = "campaign_map_2", IsUnlocked = true });
+		cloud.VisitedCampaigns.Add(new ELVONEXCampaignState { NameID = "campaign_part2", IsUnlocked = true });
 		cloud.Achievements.Add(new ATAchievements.Achievement { ID = "PARTY_STARTER", CurrentSteps = 2, State = ATAchievements.Achievement.STATE.UNLOCKED });
 		cloud.Achievements.Add(new ATAchievements.Achievement { ID = "GENERICIDE", CurrentSteps = 9 });
 
@@ -143,7 +143,7 @@ public class SaveTests : GameTest
 		Assert.Equal(5, mine.Achievements[0].CurrentSteps);
 		Assert.Equal(ATAchievements.Achievement.STATE.UNLOCKED, mine.Achievements[0].State);
 
-		Assert.False(myCampaign.Merge(new ELVONEXCampaignState { NameID = "campaign_map_2" }));
+		Assert.False(myCampaign.Merge(new ELVONEXCampaignState { NameID = "campaign_part2" }));
 		var partial = new ELVONEXGameState { GlobalStatistics = null };
 		partial.ShownGlobalStuff.Add("hint");
 		Assert.False(mine.Merge(partial));

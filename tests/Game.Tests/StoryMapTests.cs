@@ -11,9 +11,9 @@ public class StoryMapTests : GameTest
 	{
 		Load("main_menu");
 		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
-		gsc.UpdateCurrentCampaign("campaign_map");
+		gsc.UpdateCurrentCampaign("campaign_part1");
 		gsc.CurrentCampaign.VisitedBattles.Add(new ELVONEXBattleState { NameID = "battle_1", WasWon = true });
-		gsc.LoadCampaign("campaign_map");
+		gsc.LoadCampaign("campaign_part1");
 		EngineHost.Frames(60);
 	}
 
