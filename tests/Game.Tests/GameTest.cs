@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 // Each test starts from a fresh engine with the start's scenes and prefabs registered, and its own
@@ -24,6 +25,29 @@ public abstract class GameTest : IDisposable
 	{
 		SceneManager.LoadScene(scene);
 		EngineHost.Frames(frames);
+	}
+
+	// The first campaign's map as the game opens it once its first battle is won.
+	protected static ELVONEXCampaignState EnterMap()
+	{
+		Load("main_menu");
+		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
+		gsc.UpdateCurrentCampaign("campaign_part1");
+		gsc.CurrentCampaign.VisitedBattles.Add(new ELVONEXBattleState { NameID = "battle_1", WasWon = true });
+		gsc.LoadCampaign("campaign_part1");
+		EngineHost.Frames(60);
+		return gsc.CurrentCampaign;
+	}
+
+	protected static void Click(GameObject go)
+	{
+		ExecuteEvents.ExecuteHierarchy(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+	}
+
+	protected static void Click(string path)
+	{
+		Click(GameObject.Find(path));
+		EngineHost.Frame();
 	}
 
 	public void Dispose()

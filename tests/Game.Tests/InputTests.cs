@@ -23,12 +23,6 @@ public class InputTests : GameTest
 		EngineHost.Frame();
 	}
 
-	static void Click(string path)
-	{
-		GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
-		EngineHost.Frame();
-	}
-
 	// The multiplayer battle against the AI in its setup phase: PLAYER1's squad stands on tile 1,2.
 	static void EnterVersusAIBattle()
 	{

@@ -6,11 +6,6 @@ using Xunit;
 
 public class MessageBoxTests : GameTest
 {
-	static void Click(Selectable button)
-	{
-		ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-	}
-
 	static void Press(KeyCode key)
 	{
 		EngineHost.KeyDown(key);
@@ -34,10 +29,10 @@ public class MessageBoxTests : GameTest
 		Assert.False(box.CustomButton.gameObject.activeSelf);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.False(mainPanel.activeSelf);
-		Click(box.YesButton);
+		Click(box.YesButton.gameObject);
 		Assert.Empty(answers);
 		EngineHost.Frames(2);
-		Click(box.YesButton);
+		Click(box.YesButton.gameObject);
 		Assert.Equal(new[] { "yes True" }, answers);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(mainPanel.activeSelf);
@@ -50,7 +45,7 @@ public class MessageBoxTests : GameTest
 		Assert.Null(custom.HeaderText);
 		Assert.Equal("Cancel", custom.CustomButton.GetComponentInChildren<Text>().text);
 		EngineHost.Frames(2);
-		Click(custom.CustomButton);
+		Click(custom.CustomButton.gameObject);
 		EngineHost.Frame();
 		Assert.Equal("custom", answers[1]);
 		Assert.Equal(custom, ELVONEXGenericMessageBox.GetCurrentMessageBox());
@@ -94,7 +89,7 @@ public class MessageBoxTests : GameTest
 		Assert.False(ELVONEXActivationAnimation.IsObjectActive(hint.Content));
 		ELVONEXWorldController.Get().FinishedGame = false;
 
-		Click(hint.IGetItButton);
+		Click(hint.IGetItButton.gameObject);
 		EngineHost.Frames(20);
 		Assert.False(hint.gameObject.activeSelf);
 

@@ -26,11 +26,6 @@ public class OnlineTests : GameTest, IDisposable
 		Dispose();
 	}
 
-	static void Click(GameObject go)
-	{
-		ExecuteEvents.ExecuteHierarchy(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-	}
-
 	// From the main menu's online Play to the setup phase, the opponent joining once the battle is loaded.
 	static void ToSetup()
 	{

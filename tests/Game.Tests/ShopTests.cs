@@ -5,26 +5,6 @@ using Xunit;
 
 public class ShopTests : GameTest
 {
-	// The first campaign's map as the game opens it once its first battle is won.
-	static ELVONEXCampaignState EnterMap()
-	{
-		Load("main_menu");
-		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
-		gsc.UpdateCurrentCampaign("campaign_part1");
-		gsc.CurrentCampaign.VisitedBattles.Add(new ELVONEXBattleState { NameID = "battle_1", WasWon = true });
-		gsc.LoadCampaign("campaign_part1");
-		EngineHost.Frames(60);
-		return gsc.CurrentCampaign;
-	}
-
-	static void Click(string path)
-	{
-		GameObject go = GameObject.Find(path);
-		Assert.NotNull(go);
-		ExecuteEvents.ExecuteHierarchy(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-		EngineHost.Frame();
-	}
-
 	[Fact]
 	public void BuyingPaysBeerAndIsRefusedWhenTheBeerIsShort()
 	{

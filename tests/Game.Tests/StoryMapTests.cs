@@ -6,17 +6,6 @@ using Xunit;
 
 public class StoryMapTests : GameTest
 {
-	// The campaign's map as the game opens it once the first battle is won.
-	static void EnterMap()
-	{
-		Load("main_menu");
-		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
-		gsc.UpdateCurrentCampaign("campaign_part1");
-		gsc.CurrentCampaign.VisitedBattles.Add(new ELVONEXBattleState { NameID = "battle_1", WasWon = true });
-		gsc.LoadCampaign("campaign_part1");
-		EngineHost.Frames(60);
-	}
-
 	static List<Vector3> Path(Vector3 from, Vector3 to)
 	{
 		ELVONEXWorldController world = ELVONEXWorldController.Get();
