@@ -112,4 +112,15 @@ public class CampaignTests : GameTest
 		gsc.UpdateStatisticsAfterBattle();
 		Assert.Equal(1, global.Escapes);
 	}
+
+	[Fact]
+	public void AMissingStateIsLoadedAgainBeforeTheCampaignIsUpdated()
+	{
+		Load("main_menu");
+		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
+		gsc.State = null;
+		Assert.True(gsc.UpdateCurrentCampaign("campaign_part1"));
+		Assert.NotNull(gsc.State);
+		Assert.Equal("campaign_part1", gsc.CurrentCampaign.NameID);
+	}
 }

@@ -48,7 +48,7 @@ public class SaveTests : GameTest
 	}
 
 	[Fact]
-	public void APlainXmlSaveLoadsWithoutItsMultiplayerFields()
+	public void APlainXmlSaveLoadsWithoutItsMultiplayerFieldsAndAnUnreadableOneGivesANewState()
 	{
 		var state = new ELVONEXGameState { PlayerName = "Cheat", CurrentMultiHighScore = 99 };
 		state.OnlyMultiGlobalStatistics.Wins = 99;
@@ -66,6 +66,10 @@ public class SaveTests : GameTest
 		Assert.Equal(0, loaded.OnlyMultiGlobalStatistics.Wins);
 		Assert.Equal(0, loaded.CurrentMultiHighScore);
 		Assert.Equal(7, loaded.VisitedCampaigns.Find(c => c.NameID == "campaign_part1").BeerCount);
+
+		File.WriteAllText(Path.Combine(dir, "save"), "not a save");
+		Restart();
+		Assert.Empty(ELVONEXGameStateController.Get().GameState.VisitedCampaigns);
 	}
 
 	[Fact]
