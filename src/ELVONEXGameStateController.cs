@@ -1796,6 +1796,11 @@ public class ELVONEXGameStateController : MonoBehaviour {
             Debug.LogError("No current campaign!");
             return;
         }
+        // A campaign still locked after the unlock rules is not started: the player stays in the menu.
+        if (forceLoadNewCampaign && !Get().CurrentCampaign.IsUnlocked)
+        {
+            return;
+        }
 
         if (ELVONEXNetController.Get())
         {

@@ -469,7 +469,7 @@ public class ELVONEXWorldController : MonoBehaviour
 		ELVONEXSquadDistantAttacks damager = damage.DamagerDistantAttacksSquad;
 		bool inMove = damager && damager.AttackTargetsInMove;
 		bool byBoss = damager && damager.OwnerSquad && damager.OwnerSquad.ThisIsDragon;
-		squad.KillPeople(damage.KillCount, damage.KillForce, false, inMove, damage.AttackFromSide);
+		CountKills(damage.KillerPlayer, squad, squad.KillPeople(damage.KillCount, damage.KillForce, false, inMove, damage.AttackFromSide));
 		if (ELVONEXNetArmyController.Get())
 			ELVONEXNetArmyController.Get().KillPeopleComplex(squad.NetID, damage.KillCount, damage.KillForce, false, inMove, damage.AttackFromSide.x, damage.AttackFromSide.y, byBoss);
 	}
@@ -512,6 +512,7 @@ public class ELVONEXWorldController : MonoBehaviour
 					DistantCombatDamage hit = new DistantCombatDamage();
 					hit.SquadToDamage = enemy;
 					hit.KillCount = hit.KillForce = killCount;
+					hit.KillerPlayer = attacker.Player;
 					hit.AttackFromSide = enemy.transform.position - attacker.transform.position;
 					hits.Add(hit);
 				}
@@ -520,8 +521,24 @@ public class ELVONEXWorldController : MonoBehaviour
 		foreach (DistantCombatDamage hit in hits)
 		{
 			if (hit.SquadToDamage && !hit.SquadToDamage.IsKilled && hit.KillCount > 0f)
-				hit.SquadToDamage.KillPeople(hit.KillCount, hit.KillForce, true, false, hit.AttackFromSide);
+				CountKills(hit.KillerPlayer, hit.SquadToDamage, hit.SquadToDamage.KillPeople(hit.KillCount, hit.KillForce, true, false, hit.AttackFromSide));
 		}
+	}
+
+	/// <summary>
+	/// Each person of another side that a human player's squads kill counts one: in TotalMultiKills
+	/// in an online match, in TotalSingleKills otherwise.
+	/// </summary>
+	private void CountKills(ELVONEX_PLAYER killer, ELVONEXSquadController squad, float killedHP)
+	{
+		ELVONEXGameStateController gsc = ELVONEXGameStateController.Get();
+		if (!gsc || squad.Player == killer || !GetHumanArmyController(killer))
+			return;
+		float people = killedHP / ELVONEXMainConfig.Get().GameplaySettings.DefaultHPFracture;
+		if (ELVONEXNetArmyController.Get())
+			gsc.GameState.GlobalStatistics.TotalMultiKills += people;
+		else
+			gsc.GameState.GlobalStatistics.TotalSingleKills += people;
 	}
 
 	///////////////////////////////////////////////////////////
@@ -580,6 +597,8 @@ public class ELVONEXWorldController : MonoBehaviour
 		if (gsc)
 		{
 			gsc.UpdateStatisticsAfterBattle();
+			// The campaign rules run at once, so a won finishing battle finishes its campaign now.
+			gsc.UpdateCurrentCampaign(gsc.CurrentCampaign.NameID);
 			gsc.NotifySaveState();
 		}
 		if (ELVONEXIngameUI.Get())

@@ -46,10 +46,13 @@ public class CampaignTests : GameTest
 	public void ANewSaveStartsInTheFirstBattleAWinOpensTheMapNextTimeAndTheLastWinFinishesIt()
 	{
 		Load("main_menu");
+		StartCampaign(1);
+		Assert.Equal("main_menu", Application.loadedLevelName);
 		StartCampaign(0);
 		Assert.Equal("battle_1", Application.loadedLevelName);
 		Assert.Equal(20, ELVONEXGameStateController.Get().CurrentCampaign.BeerCount);
 		Win(true);
+		Assert.Equal(4, ELVONEXGameStateController.Get().GameState.GlobalStatistics.TotalSingleKills);
 		ELVONEXIngameUI.Get().SuccessSplashCloseButton.onClick.Invoke();
 		EngineHost.Frames(40);
 		Assert.Equal("campaign_part1", Application.loadedLevelName);
@@ -68,8 +71,6 @@ public class CampaignTests : GameTest
 
 		Load("battle_2");
 		Win(false);
-		Load("main_menu");
-		StartCampaign(0);
 		Assert.True(gsc.CurrentCampaign.IsFinished);
 		Assert.Contains("CENTER_OF_GENERIA", AchieveThat.Get().Achievements.Unlocked);
 		Load("main_menu");
