@@ -124,13 +124,16 @@ public static class Program
 	}
 
 	// The opponent's side of an online match, through the Photon stand-in: it joins the room (this
-	// side is master client unless "guest"), sends an RPC with text arguments, or leaves the room.
+	// side is master client unless "guest"), instantiates a networked prefab as the master, sends an
+	// RPC with text arguments, or leaves the room.
 	static void Net(string[] w)
 	{
 		if (w[1] == "join")
 			PhotonNetwork.Host.JoinRoom(w.Length < 3 || w[2] != "guest");
 		else if (w[1] == "rpc")
 			PhotonNetwork.Host.DeliverRpc(w[2], w.Skip(3).Cast<object>().ToArray());
+		else if (w[1] == "instantiate")
+			PhotonNetwork.Host.Instantiate(w[2]);
 		else if (w[1] == "leave")
 			PhotonNetwork.Host.OpponentLeaves();
 		else

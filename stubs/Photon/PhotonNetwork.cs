@@ -1,6 +1,7 @@
 // Stands in for Photon Unity Networking (classic), the game server client. Offline mode by default.
 // For online play the start's device script stands in for the opponent through PhotonNetwork.Host:
-// it joins the room (2 players) and delivers the opponent's RPCs to the PhotonView objects. The RPCs
+// it joins the room (2 players), instantiates its networked prefabs here as the master client does,
+// and delivers the opponent's RPCs to the PhotonView objects. The RPCs
 // this side sends are printed as `RPC <method> <args...>`; All/AllBuffered/... also run here, as Photon does.
 using System;
 using System.Collections.Generic;
@@ -108,6 +109,12 @@ public static class PhotonNetwork
 			connected = true;
 			master = thisSideIsMaster;
 			room = new Room { playerCount = 2 };
+		}
+
+		// The opponent, as master client, instantiates a networked prefab: Photon creates it here too.
+		public static GameObject Instantiate(string prefabName)
+		{
+			return PhotonNetwork.Instantiate(prefabName, Vector3.zero, Quaternion.identity, 0);
 		}
 
 		public static void OpponentLeaves()

@@ -27,14 +27,19 @@ public class OnlineTests : GameTest, IDisposable
 	}
 
 	// From the main menu's online Play to the setup phase, the opponent joining once the battle is loaded.
-	static void ToSetup()
+	// A guest is in the master's room before the battle starts, and the master's NetController comes after.
+	static void ToSetup(bool guest = false)
 	{
 		Click(ELVONEXMainMenuUI.Get().MultiplayerButton.gameObject);
 		Click(ELVONEXMainMenuUI.Get().MCM_OnlineButton.gameObject);
 		Click(ELVONEXMainMenuUI.Get().MCBP_PlayButton.gameObject);
+		if (guest)
+			PhotonNetwork.Host.JoinRoom(false);
 		EngineHost.Frames(30);
-		PhotonNetwork.Host.JoinRoom();
+		PhotonNetwork.Host.JoinRoom(!guest);
 		EngineHost.Frames(120);
+		if (guest)
+			PhotonNetwork.Host.Instantiate("NetController");
 		Click(ELVONEXIngameUI.Get().PrepareSplashButton.gameObject);
 		EngineHost.Frames(120);
 	}
@@ -90,6 +95,18 @@ public class OnlineTests : GameTest, IDisposable
 		EngineHost.Frames(6);
 		Assert.Null(ELVONEXNetArmyController.Get().MultiWaitingBox);
 		Assert.Equal(1.5f, Time.timeScale);
+	}
+
+	[Fact]
+	public void AGuestPlaysPlayer2ThroughTheMastersNetControllerAndSendsItsDescriptionAndStartTime()
+	{
+		Load("main_menu");
+		ToSetup(true);
+		Ready();
+		EngineHost.Frame();
+		Assert.Equal(ELVONEX_PLAYER.PLAYER2, UnityEngine.Object.FindObjectOfType<ELVONEXHumanArmyController>().Player);
+		Assert.Contains("RPC OnOpponentDescription", sent.ToString());
+		Assert.Contains("RPC OnOpponentLoaded", sent.ToString());
 	}
 
 	[Fact]
