@@ -104,6 +104,11 @@ public static class BattleScene
 		ui.FailureSplash = Panel(hud, "FailureSplash", 0, 0, false);
 		SceneKit.Label(ui.FailureSplash, "Text", "Defeat");
 		ui.FailureSplashCloseButton = Button(ui.FailureSplash, "Close", "Continue", 0, -100).GetComponent<Button>();
+		if (multi && !PhotonNetwork.offlineMode)
+		{
+			ui.SuccessSplashRematchButton = Button(ui.SuccessSplash, "Rematch", "Rematch", 0, -160).GetComponent<Button>();
+			ui.FailureSplashRematchButton = Button(ui.FailureSplash, "Rematch", "Rematch", 0, -160).GetComponent<Button>();
+		}
 		ui.P1PadCursor = PadCursor(hud, "P1PadCursor");
 		ui.P2PadCursor = PadCursor(hud, "P2PadCursor");
 		ui.ItemsControllerForPlayer1 = Bar(ui.GamePanel, "ItemsP1", ELVONEX_PLAYER.PLAYER1, -250);

@@ -18,6 +18,8 @@ public class ELVONEXIngameUI : MonoBehaviour
 	public GameObject FailureSplash;
 	public Button SuccessSplashCloseButton;
 	public Button FailureSplashCloseButton;
+	public Button SuccessSplashRematchButton;
+	public Button FailureSplashRematchButton;
 
 	public GameObject PauseButton;
 	public GameObject ExitButton;
@@ -85,6 +87,8 @@ public class ELVONEXIngameUI : MonoBehaviour
 		AddListener(PP_LeaveButton ? PP_LeaveButton.gameObject : null, OnLeaveButtonClick);
 		AddListener(SuccessSplashCloseButton ? SuccessSplashCloseButton.gameObject : null, OnCloseSplashButtonClick);
 		AddListener(FailureSplashCloseButton ? FailureSplashCloseButton.gameObject : null, OnCloseSplashButtonClick);
+		AddListener(SuccessSplashRematchButton ? SuccessSplashRematchButton.gameObject : null, OnRematchButtonClick);
+		AddListener(FailureSplashRematchButton ? FailureSplashRematchButton.gameObject : null, OnRematchButtonClick);
 	}
 
 	private void AddListener(GameObject buttonObject, UnityEngine.Events.UnityAction action)
@@ -275,6 +279,15 @@ public class ELVONEXIngameUI : MonoBehaviour
 		ELVONEXActivationAnimation.SetObjectActive(SuccessSplash, false, true);
 		ELVONEXActivationAnimation.SetObjectActive(FailureSplash, false, true);
 		OnContinue("campaign_map");
+	}
+
+	/// <summary>
+	/// After an online match: asks the opponent for a rematch on this battle; its accept reloads it.
+	/// </summary>
+	public void OnRematchButtonClick()
+	{
+		if (ELVONEXNetArmyController.Get())
+			ELVONEXNetArmyController.Get().OnRequestRematch(false, Application.loadedLevelName);
 	}
 
 	/// <summary>

@@ -110,6 +110,25 @@ public class OnlineTests : GameTest, IDisposable
 	}
 
 	[Fact]
+	public void ARematchAskedAtTheEndReloadsTheBattleOnTheSameConnectionOnceTheOpponentAccepts()
+	{
+		Load("main_menu");
+		ToSetup();
+		Ready();
+		OpponentReady(0);
+		EngineHost.Frames(400);
+		PhotonNetwork.Host.DeliverRpc("KillPeople", "10000001", "10", "10", "true");
+		EngineHost.Frames(200);
+
+		Click(ELVONEXIngameUI.Get().SuccessSplashRematchButton.gameObject);
+		Assert.Contains("RPC OnRequestRematch False multi_battle", sent.ToString());
+		PhotonNetwork.Host.DeliverRpc("OnAcceptRematch", "false", "multi_battle");
+		EngineHost.Frames(60);
+		Assert.False(ELVONEXWorldController.Get().FinishedGame);
+		Assert.True(PhotonNetwork.connected);
+	}
+
+	[Fact]
 	public void OpponentsAbandonIsAWinSavedAtOnceAndTheNextMatchStartsClean()
 	{
 		Load("main_menu");
