@@ -521,6 +521,7 @@ public partial class ELVONEXSquadController:MonoBehaviour
 		Vector3 myPosition=destTile.transform.position;
 		myPosition.z=transform.position.z;
 		transform.position=myPosition;
+		CurrentPosition=myPosition;
 		OnEnterTile();
 		RefreshDestinationTile();
 	}

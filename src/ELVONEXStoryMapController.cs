@@ -28,6 +28,10 @@ public class ELVONEXStoryMapController : MonoBehaviour
 			if (battle && battle.gameObject.activeInHierarchy && battle.transform.position.x > MaxXVisiblePos)
 				MaxXVisiblePos = battle.transform.position.x;
 		}
+		// The squad stands where it last stopped in this campaign (a z of 666 means nowhere yet).
+		ELVONEXCampaignState campaign = ELVONEXGameStateController.Get().CurrentCampaign;
+		if (CurrentSquad && campaign != null && campaign.LastWorldMapPlayerPos.z != 666f)
+			CurrentSquad = CurrentSquad.TeleportToTile(ELVONEXWorldController.Get().GetTileControllerAt(campaign.LastWorldMapPlayerPos), true);
 		if (CurrentSquad)
 			LastStopTile = CurrentSquad.SquadTile;
 		Initialized = true;
@@ -57,6 +61,8 @@ public class ELVONEXStoryMapController : MonoBehaviour
 		if (!CurrentSquad || CurrentSquad.IsDuringMovement || CurrentSquad.SquadTile == LastStopTile)
 			return;
 		LastStopTile = CurrentSquad.SquadTile;
+		if (ELVONEXGameStateController.Get().CurrentCampaign != null)
+			ELVONEXGameStateController.Get().CurrentCampaign.LastWorldMapPlayerPos = CurrentSquad.transform.position;
 		foreach (ELVONEXStoryMapBattleController battle in AllStoryMapBattles)
 		{
 			if (battle && battle.Tile == LastStopTile && battle.gameObject.activeInHierarchy && ELVONEXStoryMapUI.Get())

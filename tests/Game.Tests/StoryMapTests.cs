@@ -36,6 +36,26 @@ public class StoryMapTests : GameTest
 	}
 
 	[Fact]
+	public void SquadStandsWhereItLastStoppedWhenTheMapOpensAgain()
+	{
+		EnterMap();
+		ELVONEXSquadController squad = ELVONEXWorldController.Get().StoryMapController.CurrentSquad;
+		squad.StartMovement(Path(new Vector3(-3, 0, 0), new Vector3(4, 0, 0)), squad.PeopleHPSum);
+		EngineHost.Frames(600);
+		// Opened again as the main menu opens it.
+		ELVONEXGameStateController.Get().LoadCampaign("campaign_part1");
+		EngineHost.Frames(60);
+		squad = ELVONEXWorldController.Get().StoryMapController.CurrentSquad;
+		Assert.Equal(new Vector3(4, 0, 0), squad.transform.position);
+		Assert.All(squad.People, person => Assert.True(Mathf.Abs(person.transform.position.x - 4f) < 0.5f));
+
+		// A move from there: the squad walks back to the tile east of battle_1.
+		squad.StartMovement(Path(new Vector3(4, 0, 0), new Vector3(1, 0, 0)), squad.PeopleHPSum);
+		EngineHost.Frames(600);
+		Assert.Equal(new Vector3(1, 0, 0), ELVONEXWorldController.Get().StoryMapController.CurrentSquad.transform.position);
+	}
+
+	[Fact]
 	public void PostProcessSwitcherShowsTheCurrentSet()
 	{
 		EnterMap();
