@@ -30,6 +30,13 @@ public class ELVONEXItemsController : MonoBehaviour
 	{
 		CollectButtons();
 		bool inBattle = !ELVONEXMainSetupPhaseController.Get();
+		// In a single-player battle PLAYER1 also has the campaign's items bought in the shop.
+		ELVONEXShopController shop = ELVONEXShopController.Get();
+		if (OwnerPlayer == ELVONEX_PLAYER.PLAYER1 && !ELVONEXNetArmyController.Get() && !ELVONEXGameStateController.IsLocalMultiplayer()) {
+			foreach (ELVONEXMyItemState myItem in shop.GetAllItemsFromMyAssortment()) {
+				AvailableItemsInBattle.Add(new ELVONEXAvailableItemInfoData { ItemPrefab = shop.GetShopItemByNameID(myItem.NameID).ObjectPrefab, BeginQuantity = myItem.Quantity });
+			}
+		}
 		// Stocked during the setup phase too: the setup controller counts and swaps what the bar holds.
 		{
 			foreach (ELVONEXAvailableItemInfoData itemInfo in AvailableItemsInBattle) {

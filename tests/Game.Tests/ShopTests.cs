@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -24,6 +25,20 @@ public class ShopTests : GameTest
 		Click("Canvas/ShopPanel/BuyingPanel/Buy");
 		Assert.Equal(10, campaign.BeerCount);
 		Assert.Null(ELVONEXShopController.Get().GetItemFromMyAssortment("landmine"));
+	}
+
+	[Fact]
+	public void BoughtItemsReachTheNextBattlesSetupPhase()
+	{
+		EnterMap();
+		Click("Canvas/GamePanel/Shop");
+		Click("Canvas/ShopPanel/Pages/support_page/booze");
+		Click("Canvas/ShopPanel/BuyingPanel/Buy");
+		Click("Canvas/ShopPanel/BuyingPanel/Buy");
+
+		var setup = SetupPhaseTests.StartSetup("battle_2");
+		var booze = setup.InventoryForPlayer1.GetItemsByCategory("items_category").Single(item => item.NameID == "booze");
+		Assert.Equal(2, booze.TotalAvailableQuantity);
 	}
 
 	[Fact]
