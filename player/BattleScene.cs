@@ -1,6 +1,6 @@
 // The battle scenes, one builder: the board (tiles, owners, setup slots, the enemy's standing army),
 // the world with its sides, the camera, the shop, the battle HUD with the item bars and the setup
-// phase with its UI, the dialogue panel, hints and the level's free items.
+// phase with its UI, the dialogue panel and its pages, hints, the pad-only objects and the level's free items.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -136,6 +136,13 @@ public static class BattleScene
 			stuff.ShowOnlyOnce = true;
 			tutorial.AddComponent<ELVONEXConditionBase>();
 			Hint(tutorial, "TutorialHint", "Tutorial: drag a squad onto an enemy tile to seize it.", 400, false);
+
+			// The tutorial's second message, queued once the first is shown and activated once it is closed.
+			var second = Panel(hud, "tutorial_first_battle_items", 0, 0, false);
+			stuff.NextStuffToShow = second.AddComponent<ELVONEXStuffToShow>();
+			stuff.NextStuffToShow.ShowOnlyOnce = true;
+			second.AddComponent<ELVONEXConditionBase>();
+			Hint(second, "TutorialHint", "Tutorial: pick an item from the bar, then a tile to use it on.", 400, false);
 		}
 
 		var loading = SceneKit.Add<ELVONEXInGameUIInstantiator>(canvas, "LoadingScreenSpawner");
@@ -151,6 +158,14 @@ public static class BattleScene
 		dialogue.CloseButton = Button(dialogue.DialoguePanel, "Close", "Close", 150, 0).GetComponent<Button>();
 		dialogue.SkipButton = Button(dialogue.DialoguePanel, "Skip", "Skip", 260, 0).GetComponent<Button>();
 		dialogue.IUnderstandButton = Button(dialogue.DialoguePanel, "IUnderstand", "I understand", 370, 0).GetComponent<Button>();
+		if (scene == "battle_1")
+			dialogue.StartPages.AddRange(new[] { "Dialogue/battle_1_page_1", "Dialogue/battle_1_page_2" });
+
+		// The item bars' pad button hints (the pad's D-pad left, down and right pick items 1-3), shown while a pad plays.
+		var padObjects = new GameObject("ForGamePadObjects").AddComponent<ELVONEXForGamePadObjectsActivator>();
+		padObjects.GamePadObjects.Add(PadHints(ui.ItemsControllerForPlayer1));
+		if (multi)
+			padObjects.GamePadObjects.Add(PadHints(ui.ItemsControllerForPlayer2));
 	}
 
 	// The setup controller on its own object (it switches its object off once the battle starts),
@@ -239,6 +254,15 @@ public static class BattleScene
 			button.transform.SetParent(bar.transform, false);
 			At(button, i * 110, 0);
 		}
+	}
+
+	static GameObject PadHints(ELVONEXItemsController bar)
+	{
+		var hints = Panel(bar.gameObject, "PadHints", 0, -60);
+		string[] buttons = { "D-pad left", "D-pad down", "D-pad right" };
+		for (int i = 0; i < bar.MaxItemsInBar; i++)
+			At(SceneKit.Label(hints, "PadHint" + (i + 1), buttons[i]).gameObject, i * 110, 0);
+		return hints;
 	}
 
 	static void Hint(GameObject parent, string name, string text, float x, bool active)

@@ -1,6 +1,6 @@
 // The campaigns' story maps ("campaign_part1", "campaign_part2"), built by one builder: the map tiles and
 // their marked path, the campaign's battles, the campaign squad, the story-map UI with its panels, the
-// shop and the premium offer, and the scene components (image-effect sets, music, singletons, moved objects).
+// shop, the almanac and the premium offer, and the scene components (image-effect sets, music, singletons, moved objects).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -203,6 +203,15 @@ public static class StoryMapScene
 		ui.ShopPanel = Panel(canvas, "ShopPanel", false, true);
 		ui.CloseShopButton = At(SceneKit.Button(ui.ShopPanel, "Close", "X"), 560, 300);
 		ShopUI(ui.ShopPanel);
+
+		// The almanac: its pages in a scroll view, opened at the first by the game panel's button.
+		ui.AlmanachButton = At(SceneKit.Button(ui.GamePanel, "Almanach", "Almanac"), -80, 300);
+		var almanach = canvas.AddComponent<ELVONEXAlmanachUI>();
+		almanach.AlmanachPanel = Panel(canvas, "AlmanachPanel", false, true);
+		almanach.ContentScrollView = SceneKit.Add<ScrollRect>(almanach.AlmanachPanel, "Content");
+		almanach.Pages.Add(SceneKit.Label(almanach.ContentScrollView.gameObject, "squads", "Warriors seize tiles in close combat; archers shoot the enemies in their range.").gameObject);
+		almanach.Pages.Add(SceneKit.Label(almanach.ContentScrollView.gameObject, "items", "Portals carry squads, tents heal them, smokescreens hide them, landmines blow up.").gameObject);
+		almanach.CloseButton = At(SceneKit.Button(almanach.AlmanachPanel, "Close", "X"), 560, 300);
 
 		ui.EpilogueScreen = FullScreenButton(canvas, "EpilogueScreen");
 		SceneKit.Label(ui.EpilogueScreen, "Text", "The war is won. The tribes feast for a week.");

@@ -6,7 +6,8 @@ using System.Collections.Generic;
 /// Scene singleton for typed dialogues. ShowDialogue opens DialoguePanel and types its pages
 /// (I2 terms or plain text) into DialogueText; a panel click finishes the page or advances,
 /// Skip jumps to the finished last page, I-understand and Close close the dialogue, and Buy opens
-/// the premium offer. The game is paused while a dialogue is open.
+/// the premium offer. The game is paused while a dialogue is open. The scene's StartPages, if any,
+/// open on start.
 /// </summary>
 public class ELVONEXDialogueUI : MonoBehaviour
 {
@@ -18,6 +19,7 @@ public class ELVONEXDialogueUI : MonoBehaviour
 	public Button BuyButton;
 	public Button IUnderstandButton;
 	public float CharactersPerSecond = 40.0f;
+	public List<string> StartPages = new List<string>();
 
 	private List<string> Pages = new List<string>();
 	private int CurrentPage;
@@ -54,6 +56,7 @@ public class ELVONEXDialogueUI : MonoBehaviour
 			BuyButton.onClick.AddListener(OnBuyClick);
 		if (IUnderstandButton)
 			IUnderstandButton.onClick.AddListener(OnIUnderstandClick);
+		ShowDialogue(StartPages);
 	}
 
 	public void ShowDialogue(List<string> pages)

@@ -66,6 +66,8 @@ public class MessageBoxTests : GameTest
 	public void HintShowsOnlyWhenHintsAreOnAndHidesDuringDialogueClosedPanelsAndAFinishedGame()
 	{
 		Load("battle_1", 20);
+		ELVONEXDialogueUI.Get().CloseDialogue(); // the battle's own dialogue, open from its start
+		EngineHost.Frame();
 		var hint = GameObject.Find("Canvas/HUD/HintBox").GetComponent<ELVONEXHintBox>();
 		ELVONEXIngameUI ui = ELVONEXIngameUI.Get();
 		Assert.True(hint.IsHintBoxActive());
