@@ -1,6 +1,6 @@
 // The battle scenes, one builder: the board (tiles, owners, setup slots, the enemy's standing army),
 // the world with its sides, the camera, the shop, the battle HUD with the item bars and the setup
-// phase with its UI, the dialogue panel and its pages, hints, the pad-only objects and the level's free items.
+// phase with its UI, the dialogue panel, hints and the level's free items.
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,6 @@
 // The campaigns' story maps ("campaign_part1", "campaign_part2"), built by one builder: the map tiles and
 // their marked path, the campaign's battles, the campaign squad, the story-map UI with its panels, the
-// shop, the almanac and the premium offer, and the scene components (image-effect sets, music, singletons, moved objects).
+// shop and the premium offer, and the scene components (image-effect sets, music, singletons, moved objects).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
