@@ -204,6 +204,15 @@ public static class StoryMapScene
 		ui.CloseShopButton = At(SceneKit.Button(ui.ShopPanel, "Close", "X"), 560, 300);
 		ShopUI(ui.ShopPanel);
 
+		// The almanac: its pages in a scroll view, opened at the first by the game panel's button.
+		ui.AlmanachButton = At(SceneKit.Button(ui.GamePanel, "Almanach", "Almanac"), -80, 300);
+		var almanach = canvas.AddComponent<ELVONEXAlmanachUI>();
+		almanach.AlmanachPanel = Panel(canvas, "AlmanachPanel", false, true);
+		almanach.ContentScrollView = SceneKit.Add<ScrollRect>(almanach.AlmanachPanel, "Content");
+		almanach.Pages.Add(SceneKit.Label(almanach.ContentScrollView.gameObject, "squads", "Warriors seize tiles in close combat; archers shoot the enemies in their range.").gameObject);
+		almanach.Pages.Add(SceneKit.Label(almanach.ContentScrollView.gameObject, "items", "Portals carry squads, tents heal them, smokescreens hide them, landmines blow up.").gameObject);
+		almanach.CloseButton = At(SceneKit.Button(almanach.AlmanachPanel, "Close", "X"), 560, 300);
+
 		ui.EpilogueScreen = FullScreenButton(canvas, "EpilogueScreen");
 		SceneKit.Label(ui.EpilogueScreen, "Text", "The war is won. The tribes feast for a week.");
 		ui.CredtitsScreen = FullScreenButton(canvas, "CreditsScreen");
