@@ -18,12 +18,43 @@ public static class BattlePrefabs
 		Squad("Warriors", "warriors");
 		var archers = Squad("Archers", "archers").AddComponent<ELVONEXSquadDistantAttacks>();
 		archers.DistantAttacks = new[] { Range(1, 0), Range(2, 0), Range(1, 1), Range(1, -1), Range(2, 1), Range(2, -1) };
+		// The archers' arrow: it flies on an arc to the target's people.
+		var arrow = SceneKit.NewPrefab("Arrow").AddComponent<ELVONEXParabolicMove>();
+		arrow.ArrowObject = Sprite(arrow.gameObject, "ArrowSprite").gameObject;
+		archers.BulletPlayer1Prefab = archers.BulletPlayer2Prefab = arrow.gameObject;
+
+		// The dragon boss: it flies from tile to tile and strikes the squads around it while flying,
+		// then rests, exhausted, for its regeneration time; its priorities put shooting above bait.
+		var dragonSquad = Squad("Dragon", "dragon");
+		dragonSquad.GetComponent<ELVONEXSquadController>().ThisIsDragon = true;
+		var dragonAttacks = dragonSquad.AddComponent<ELVONEXSquadDistantAttacks>();
+		var around = new System.Collections.Generic.List<ELVONEXSquadDistantAttackEntry>();
+		for (int x = -2; x <= 2; x++)
+			for (int y = -2; y <= 2; y++)
+				around.Add(Range(x, y));
+		dragonAttacks.DistantAttacks = around.ToArray();
+		dragonAttacks.AttackInMove = true;
+		dragonAttacks.DistantAttackMultiplier = 0.02f;
+		dragonAttacks.TickCountForDistantAttackSeries = 3;
+		dragonAttacks.TickCountForDistantAttackCooldown = 2;
+		var dragon = dragonSquad.AddComponent<ELVONEXSquadDragonBoss>();
+		dragon.DistantAttackSquadsPriority = 3f;
+		dragon.EatBaitPriority = 2f;
+		dragon.FollowBaitPriority = 1f;
+		dragon.ExhaustionSounds = new[] { AudioClip.Create("dragon_exhausted", 44100, 1, 44100, false) };
 
 		var barracks = SceneKit.NewPrefab("Barracks");
 		var building = barracks.AddComponent<ELVONEXBuildingController>();
 		building.Symbol = SceneKit.Blank("barracks_symbol");
 		building.SetupPhaseImage = SceneKit.Blank("barracks_setup");
 		Sprite(barracks, "VisualParts");
+		// A tower that makes the ranged attack of its owner's squads in it stronger.
+		var tower = SceneKit.NewPrefab("Tower");
+		var towerBuilding = tower.AddComponent<ELVONEXBuildingController>();
+		towerBuilding.Symbol = SceneKit.Blank("tower_symbol");
+		towerBuilding.SetupPhaseImage = SceneKit.Blank("tower_setup");
+		tower.AddComponent<ELVONEXBoostBuilding>();
+		Sprite(tower, "VisualParts");
 
 		var portal = Item("Portal", "portal", 2).AddComponent<ELVONEXPortalItemController>();
 		portal.CurrentPairColorID = -1;
@@ -33,6 +64,12 @@ public static class BattlePrefabs
 		Item("Tent", "tent", 1).AddComponent<ELVONEXTentItemController>();
 		Item("Smokescreen", "smokescreen", 1).AddComponent<ELVONEXSmokescreenItemController>();
 		Item("Landmine", "landmine", 2).AddComponent<ELVONEXLandmineItemController>();
+		// The dummy and its decoy squad, which provokes the enemy's ranged attacks.
+		var decoy = Squad("DummySquad", "dummy");
+		decoy.GetComponent<ELVONEXSquadController>().ProvokeDistantAttacks = true;
+		var dummy = Item("Dummy", "dummy", 1).AddComponent<ELVONEXDummyItemController>();
+		dummy.DummySquadPrefab = decoy;
+		dummy.HPQuantity = 2;
 
 		SetupSlot();
 		SetupUITemplates();
@@ -178,12 +215,14 @@ public static class BattlePrefabs
 		go.AddComponent<ELVONEXShopController>();
 		var buildings = Category(go, "Buildings", "buildings_category");
 		ShopItem(buildings, "barracks", "Barracks", 10);
+		ShopItem(buildings, "tower", "Tower", 12);
 		var squads = Category(go, "Squads", "squads_category");
 		ShopItem(squads, "warriors", "Warriors", 5);
 		ShopItem(squads, "archers", "Archers", 8);
 		var items = Category(go, "Items", "items_category");
 		foreach (string id in new[] { "portal", "booze", "tent", "smokescreen", "landmine" })
 			ShopItem(items, id, char.ToUpper(id[0]) + id.Substring(1), 3);
+		ShopItem(items, "dummy", "Dummy", 3);
 	}
 
 	static GameObject Category(GameObject shop, string name, string nameID)

@@ -75,6 +75,9 @@ public static class BattleScene
 		}
 		if (scene == "battle_3")
 			Object.Instantiate(SceneKit.Prefab("Barracks"), new Vector3(right, 1, 0), Quaternion.identity).transform.SetParent(world.BuildingsContainerObject.transform);
+		// The dragon boss on the enemy side of battle_3.
+		if (scene == "battle_3")
+			Squad(world, "Dragon", right, 2, ELVONEX_PLAYER.PLAYER2, 60);
 		if (multi)
 		{
 			Squad(world, "Warriors", 1, 2, ELVONEX_PLAYER.PLAYER1, 10);
@@ -117,6 +120,12 @@ public static class BattleScene
 		Stock(setup.InventoryForPlayer1, true);
 		if (scene != "battle_1")
 			Stock(setup.InventoryForPlayer2, multi);
+		// battle_3 offers the tower and the dummy in its setup phase.
+		if (scene == "battle_3")
+		{
+			setup.InventoryForPlayer1.FreeItems.Add(new ELVONEXMainSetupPhaseController.ELVONEXSetupPhaseFreeItemData { NameID = "tower", QuantityToAdd = 1 });
+			setup.InventoryForPlayer1.FreeItems.Add(new ELVONEXMainSetupPhaseController.ELVONEXSetupPhaseFreeItemData { NameID = "dummy", QuantityToAdd = 1 });
+		}
 
 		Buttons(ui.ItemsControllerForPlayer1);
 		if (multi)

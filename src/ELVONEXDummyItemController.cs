@@ -1,14 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// Dummy: a decoy squad (the ELVONEXSquadController on the same object) of HPQuantity people that
-/// draws the enemy's attacks until it is killed or OperatingTime runs out.
+/// Dummy: on its tile it spawns a decoy squad (DummySquadPrefab, a child of the item) of its owner
+/// with HPQuantity people that draws the enemy's attacks; the item is gone once the decoy is killed
+/// or OperatingTime runs out.
 /// </summary>
 public class ELVONEXDummyItemController : MonoBehaviour
 {
 	public bool CanBePlacedOnSquads = false;
 	public int HPQuantity = 5;
 	public float OperatingTime = 20f;
+	public GameObject DummySquadPrefab;
 
 	[System.NonSerialized] public ELVONEXSquadController MySquad;
 	[System.NonSerialized] public ELVONEXItem HelperItem;
@@ -17,12 +19,13 @@ public class ELVONEXDummyItemController : MonoBehaviour
 	void Awake()
 	{
 		HelperItem = GetComponent<ELVONEXItem>();
-		MySquad = GetComponent<ELVONEXSquadController>();
 	}
 
 	void Start()
 	{
-		if (!MySquad) return;
+		MySquad = (Instantiate(DummySquadPrefab, transform.position, Quaternion.identity) as GameObject).GetComponent<ELVONEXSquadController>();
+		MySquad.transform.parent = transform;
+		MySquad.ThisDummy = this;
 		MySquad.SetPlayer(HelperItem.OwnerPlayer);
 		MySquad.IniPersonsByCount(HPQuantity);
 	}
@@ -30,6 +33,6 @@ public class ELVONEXDummyItemController : MonoBehaviour
 	void Update()
 	{
 		OperatingCounter += Time.deltaTime;
-		if (OperatingTime > 0f && OperatingCounter >= OperatingTime) Destroy(gameObject);
+		if (!MySquad || MySquad.IsKilled || (OperatingTime > 0f && OperatingCounter >= OperatingTime)) Destroy(gameObject);
 	}
 }

@@ -632,12 +632,12 @@ public partial class ELVONEXSquadController
 	/// <summary>
 	/// Sends PeopleToSend of the squad's HP (all of it when 0) along Path: those people leave as a
 	/// new squad, made from this one, which is returned; this squad is removed when nobody stays.
-	/// Null when nothing leaves.
+	/// Null when nothing leaves, as for a dragon resting while exhausted (as StartMovement has it).
 	/// </summary>
 	public ELVONEXSquadController MoveAlongPath(bool overrideTask, CYEAISquadHelper.TASK task)
 	{
 		float total = PeopleHPSum + InactivePeopleHPSum;
-		if (ThisDummy || Path.Count <= 0 || total <= 0f) {
+		if (ThisDummy || Path.Count <= 0 || total <= 0f || (ThisDragon && ThisDragon.StopMovementDuringRegeneration && ThisDragon.IsExhausted)) {
 			Path.Clear();
 			DuringMovement = false;
 			return null;
