@@ -89,4 +89,29 @@ public class BattleTests : GameTest
 		edge.ConnectFrom.Tile.MorphingSpeedPerPerson = 0.5f;
 		Assert.Equal(cost + 0.018f, evaluator.CalculateEdgeCost(edge, from, to), 4);
 	}
+
+	// Issue 26: the archers' arrows fly on an arc; a straight shot would look the same in `show`.
+	[Fact]
+	public void ArchersArrowsFlyOnAnArc()
+	{
+		Load("battle_1", 2);
+		var setup = ELVONEXMainSetupPhaseController.Get();
+		setup.CurrentSelectedSlot = setup.GetInventoryForPlayer(ELVONEX_PLAYER.PLAYER1).AvailableSetupPhaseSlots.Single(s => s.ConnectedSetupSlotControllerFromMap.transform.position == Vector3.up);
+		setup.SetupSelectedSlot(SceneKit.Prefab("Archers"), 10);
+		setup.ReadyAndStart();
+		var archers = ELVONEXWorldController.Get().AllSquads.Single(s => s.SquadType == "archers").GetComponent<ELVONEXSquadDistantAttacks>();
+		for (int i = 0; i < 1200 && archers.ActiveBullets.Count == 0; i++)
+			EngineHost.Frame();
+		var arrow = archers.ActiveBullets[0].GetComponent<ELVONEXParabolicMove>();
+
+		float startY = arrow.transform.position.y, topY = startY, endY = startY;
+		while (arrow && !arrow.IsStopped)
+		{
+			topY = Mathf.Max(topY, arrow.transform.position.y);
+			endY = arrow.transform.position.y;
+			EngineHost.Frame();
+		}
+
+		Assert.True(topY > Mathf.Max(startY, endY) + 0.3f, "the arrow flew straight");
+	}
 }
