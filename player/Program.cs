@@ -178,7 +178,7 @@ public static class Program
 			line += " [" + tile.Player + "]";
 		ELVONEXSquadController squad = t.GetComponent<ELVONEXSquadController>();
 		if (squad != null)
-			line += " [" + squad.Player + ", " + squad.People.Count + " people]";
+			line += " [" + squad.Player + ", " + squad.People.Count + " people]" + (squad.SquadTile ? " on " + squad.SquadTile.name : "");
 		Console.WriteLine(line);
 		for (int i = 0; i < t.childCount; i++)
 			Show(t.GetChild(i), depth + 1);
