@@ -19,9 +19,10 @@ public static class Program
 		if (!string.IsNullOrEmpty(language))
 			EngineHost.Language = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), language, true);
 		UnityEngine.Advertisements.Advertisement.ready = Environment.GetEnvironmentVariable("GAME_ADS_READY") == "1";
-		// .NET reports no user data folder while it doesn't exist, and the save would land in the
-		// working directory.
+		// .NET reports no user data or documents folder while it doesn't exist, and the save would land
+		// in the working directory.
 		Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify));
+		Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify));
 		Scenes.Register();
 		SceneManagerLoadFirst();
 		string line;
