@@ -191,11 +191,10 @@ public class ELVONEXGameStateController : MonoBehaviour {
         {
             return true;
         }
-        if (!WasCheckIsAndroidTV)
+        // The Android Java calls run only on an Android player; elsewhere the answer stays false.
+        if (!WasCheckIsAndroidTV && Application.platform == RuntimePlatform.Android)
         {
             IsAndroidTV = false;
-            // These Android Java calls assume an Android player; they are reached on every
-            // platform unless ForceTVMode is on.
             AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
             AndroidJavaClass Context = new AndroidJavaClass("android.content.Context");
@@ -605,13 +604,15 @@ public class ELVONEXGameStateController : MonoBehaviour {
 
                     System.Text.Encoding.UTF8.GetBytes(xmlStr.ToCharArray(), 0, xmlStr.Length, bytes_, 0);
 
-                    FileStream stream = File.Create(saveFile);
+                    // A failed write still closes the file.
+                    using (FileStream stream = File.Create(saveFile))
+                    {
+                        stream.Write(bytes_, 0, bytes_.Length);
 
-                    stream.Write(bytes_, 0, bytes_.Length);
+                        stream.Flush();
 
-                    stream.Flush();
-
-                    stream.Close();
+                        stream.Close();
+                    }
 
                 }
             }

@@ -505,10 +505,10 @@ public class ELVONEXGenericMessageBox : MonoBehaviour
         }
 
         // Runs every frame so that UI objects other code re-enables stay hidden while this box is
-        // open.
+        // open, and no longer once its cleanup has shown them again.
         foreach (GameObject go in ListOfUIObjectsToToggle)
         {
-            if (go && go.GetActive())
+            if (go && go.GetActive() && !WasUpdateBeforeDestroy)
                 go.SetActive(false);
         }
 

@@ -19,6 +19,7 @@ public class ELVONEXLineDrawer : MonoBehaviour {
     private Vector3[] PossibleDirections = new Vector3[9];
     private List<GameObject> Segments = new List<GameObject>();
     private List<SpriteRenderer> SegmentSpriteRenderers = new List<SpriteRenderer>();
+    private List<Color> SegmentColors = new List<Color>();
     private List<ELVONEXTileController> SegmentsTiles = new List<ELVONEXTileController>();
     private bool DeclarationMode = false;
 
@@ -56,8 +57,8 @@ public class ELVONEXLineDrawer : MonoBehaviour {
 
         if (DoBlinking) {
             // NotifyBlinking sets the counter to 2, so blinking lasts two LateUpdates unless it is
-            // renewed each frame. On the frame it runs out, the pass below still runs once with
-            // alpha 1 to restore full opacity.
+            // renewed each frame. On the frame it runs out, the pass below still runs once to
+            // restore each segment's own colour.
             if (TickDoBlinking >= 0) {
                 TickDoBlinking--;
                 if (TickDoBlinking <= 0) {
@@ -73,9 +74,9 @@ public class ELVONEXLineDrawer : MonoBehaviour {
             for (int i = SegmentSpriteRenderers.Count - 1; i >= 0; i--) {
                 SpriteRenderer spriteRenderer = SegmentSpriteRenderers[i];
                 if (spriteRenderer) {
-                    // Alpha is computed once, from the last renderer, and the whole colour (rgb
-                    // included) of that renderer is copied onto every segment. This overwrites
-                    // per-segment tints such as the wrong-path transparency.
+                    // Alpha is computed once, from the last renderer, and set on every segment over
+                    // its own colour; when blinking ends each segment gets its colour back, so
+                    // per-segment tints such as the wrong-path transparency stay.
                     if (alpha == -1) {
                         col = spriteRenderer.color;
                         if (DoBlinking) {
@@ -88,7 +89,11 @@ public class ELVONEXLineDrawer : MonoBehaviour {
                         }
                         col.a = alpha;
                     }
-                    spriteRenderer.color = col;
+                    Color segmentCol = SegmentColors[i];
+                    if (DoBlinking) {
+                        segmentCol.a = alpha;
+                    }
+                    spriteRenderer.color = segmentCol;
                 }
             }
         }
@@ -125,6 +130,7 @@ public class ELVONEXLineDrawer : MonoBehaviour {
         }
         Segments.Clear();
         SegmentSpriteRenderers.Clear();
+        SegmentColors.Clear();
         SegmentsTiles.Clear();
 
         // Once set, this stays true for every later segment, so everything from the first
@@ -319,8 +325,9 @@ public class ELVONEXLineDrawer : MonoBehaviour {
         }
         #endregion
         Segments.Add(segment);
-        // The three lists stay index-aligned: one entry per segment, and entries may be null.
+        // The four lists stay index-aligned: one entry per segment, and entries may be null.
         SegmentSpriteRenderers.Add(segment.GetComponent<SpriteRenderer>());
+        SegmentColors.Add(spriteRenderer ? spriteRenderer.color : Color.white);
         SegmentsTiles.Add(tileCont);
     }
 

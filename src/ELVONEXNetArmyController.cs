@@ -144,7 +144,11 @@ public class ELVONEXNetArmyController : ELVONEXArmyController
             }
             if (!NetController)
             {
-                NetController = FindObjectOfType(typeof(ELVONEXNetViewController)) as GameObject;
+                ELVONEXNetViewController netViewController = FindObjectOfType(typeof(ELVONEXNetViewController)) as ELVONEXNetViewController;
+                if (netViewController)
+                {
+                    NetController = netViewController.gameObject;
+                }
             }
             if (!NetController)
             {

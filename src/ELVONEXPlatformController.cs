@@ -23,6 +23,9 @@ public class ELVONEXPlatformController : MonoBehaviour {
 
 
 	public static ELVONEXGenericUILocker UILockerDuringAds = null ;
+	// Set while the Photon message queue is paused by ShowAd, so LateUpdate resumes it once the ad has
+	// closed, with or without a locker.
+	private static bool MessageQueuePausedForAd = false ;
 	public GameObject UILockerPrefab = null ;
 
 	Soomla.Store.ELVONEXStore.ELVONEXSoomlaEventHandler StoreEventHandler = null ;
@@ -116,10 +119,14 @@ public class ELVONEXPlatformController : MonoBehaviour {
 			
 		} else {
 		
-			if( UILockerDuringAds && UILockerDuringAds.gameObject.GetActive() )
+			if( MessageQueuePausedForAd )
 			{
 				// Resumes the Photon message queue that ShowAd paused, once the ad has closed.
 				PhotonNetwork.isMessageQueueRunning = true ;
+				MessageQueuePausedForAd = false ;
+			}
+			if( UILockerDuringAds && UILockerDuringAds.gameObject.GetActive() )
+			{
 				UILockerDuringAds.gameObject.SetActive(false);
 			}
 		}
@@ -216,6 +223,7 @@ public class ELVONEXPlatformController : MonoBehaviour {
 			// Pauses network messages and game time while the ad plays. LateUpdate restores the
 			// queue afterwards, but Time.timeScale is not restored here.
 			PhotonNetwork.isMessageQueueRunning = false ;
+			MessageQueuePausedForAd = true ;
 
 			UnityEngine.Advertisements.Advertisement.Show();
 			

@@ -15,7 +15,10 @@ public class ELVONEXPostProcessSwitcher : MonoBehaviour {
 		public List<PostEffectsBase> PostEffects = new List<PostEffectsBase>() ;
 		public List<GameObject> ObjectsToShow = new List<GameObject>() ;
 	}
-	private PostProcessSet PreviousPostProcessSet = null ;
+	/// <summary>
+	/// Starts as a set no ID names, so the first switch applies even when no set matches.
+	/// </summary>
+	private PostProcessSet PreviousPostProcessSet = new PostProcessSet() ;
 	private PostProcessSet CurrrentPostProcessSet = null ;
 	/// <summary>
 	/// Starts with a value no set uses, so the first Update always applies a set.
@@ -197,9 +200,9 @@ public class ELVONEXPostProcessSwitcher : MonoBehaviour {
 			
 			if( t_set.MyAudioSource == null ) continue ;
 			t_set.MyAudioSource.volume = Mathf.Lerp( t_set.MyAudioSource.volume , t_set.DefaultVolume * ELVONEXGameStateController.Get().GameState.GetMusicVolume() , t_dt) ;
-			// Second pass also scales the current volume by the music volume at up to 20x the
-			// rate, so at music volume 0 it drops quickly toward silence.
-			t_set.MyAudioSource.volume = Mathf.Lerp( t_set.MyAudioSource.volume , t_set.MyAudioSource.volume * ELVONEXGameStateController.Get().GameState.GetMusicVolume() , Mathf.Clamp( t_dt * 20.0f , 0.0f , 1.0f)) ;
+			// Second pass eases toward the same level at up to 20x the rate, so at music volume 0
+			// it drops quickly toward silence.
+			t_set.MyAudioSource.volume = Mathf.Lerp( t_set.MyAudioSource.volume , t_set.DefaultVolume * ELVONEXGameStateController.Get().GameState.GetMusicVolume() , Mathf.Clamp( t_dt * 20.0f , 0.0f , 1.0f)) ;
 		}
 	}
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Map slot that holds a chosen unit or building prefab with a quantity, shows its flag or banner,
@@ -94,9 +95,9 @@ public class ELVONEXSetupSlotController : ELVONEXStaticObjectController
 	{
 		if(ai_controller && ConnectedSetupPhaseButtonsController && AISetups.Count > 0)
 		{			
-            // A random comparer gives an unstable, roughly shuffled order so the AI does not
-            // always take the first entry; it is not a uniform shuffle.
-            AISetups.Sort((first, second) => Random.value > 0.5f ? 1 : -1);
+            // Each entry gets one random key, so the order is shuffled and the AI does not
+            // always take the first entry.
+            AISetups = AISetups.OrderBy(setupData => Random.value).ToList();
             
 			foreach( AISetup setupData in AISetups)
 			{

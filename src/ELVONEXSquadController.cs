@@ -164,15 +164,16 @@ public partial class ELVONEXSquadController:MonoBehaviour
 			}
 			// For a diagonal offset, each axis is divided by sqrt(2) so the person lands on the
 			// circle of radius 0.75 instead of at 0.75 on both axes.
-			if(offsetPosition.x!=0 && offsetPosition.y!=0) offsetPosition/=Mathf.Sqrt(2);
+			Vector3 personOffset=offsetPosition;
+			if(personOffset.x!=0 && personOffset.y!=0) personOffset/=Mathf.Sqrt(2);
 			// The axis with an offset is set exactly; the other axis gets up to ±0.2 jitter so
 			// people do not stack on one line.
-			if(offsetPosition.x!=0) {
-				reposition.x=offsetPosition.x+transform.position.x;
+			if(personOffset.x!=0) {
+				reposition.x=personOffset.x+transform.position.x;
 				reposition.y+=UnityEngine.Random.Range(-0.2f,0.2f);
 			}
-			if(offsetPosition.y!=0) {
-				reposition.y=offsetPosition.y+transform.position.y;
+			if(personOffset.y!=0) {
+				reposition.y=personOffset.y+transform.position.y;
 				reposition.x+=UnityEngine.Random.Range(-0.2f,0.2f);
 			}
 			personController.BeginMoveWithoutActivationChange(reposition,1f,1f,1f,false,true);
@@ -334,7 +335,7 @@ public partial class ELVONEXSquadController:MonoBehaviour
 				ELVONEXPoolManager.Get().Push (MovementTargetSquadFlag.gameObject, ELVONEXPoolManager.ObjectType.SQUAD_FLAG);
 			}
 			else {
-				GameObject.Destroy(MovementTargetSquadFlag);
+				GameObject.Destroy(MovementTargetSquadFlag.gameObject);
 			}
 			MovementTargetSquadFlag = null;
 		}

@@ -1499,7 +1499,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
             fromSquad = this.PreviousOwner;
         }
 
-        float updatedAttackMult = this.DistantAttackMultiplier;
+        float updatedAttackMult = fromDistantAttacks.DistantAttackMultiplier;
 
         // UpdateAttackMultiplier and ResetAttackMultiplier are paired around the calculation, and
         // nothing returns between them.
@@ -1822,8 +1822,8 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
             this.SpawnBulletTime += Time.deltaTime;
             this.MaxActiveBullets = Mathf.CeilToInt( this.OwnerSquad.People.Count + ( this.AttackInMove ? this.OwnerSquad.InactivePeople.Count : 0 ) );
             this.MaxActiveBullets *= this.MaxActiveBulletsPerPerson;
-            // A bounce attack fires as many bullets as the attacker's shooters. Without a previous
-            // owner, it adds up every squad currently attacking it.
+            // A bounce attack fires as many bullets as the attacker does. Without a previous owner,
+            // it adds up every squad currently attacking it.
             if ( this.ThisIsBounceAttack )
             {
                 this.MaxActiveBullets = 0;
@@ -1837,7 +1837,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                     if ( fromSquad )
                     {
                         hasPrevious = true;
-                        this.MaxActiveBullets = Mathf.CeilToInt( fromSquad.People.Count + ( this.AttackInMove ? fromSquad.InactivePeople.Count : 0 ) );
+                        this.MaxActiveBullets = Mathf.CeilToInt( fromSquad.People.Count + ( this.AttackInMove ? fromSquad.InactivePeople.Count : 0 ) ) * fromDistantAttacks.MaxActiveBulletsPerPerson;
                     }
                 }
 
@@ -1895,9 +1895,9 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                             if ( shootersCount > 0 )
                             {
                                 this.ShooterID++;
-                                // The shooter index wraps to a random person once it runs past the
-                                // end, so order is kept within a round.
-                                if( this.ShooterID < 0 || this.ShooterID >= shootersCount )
+                                // A new series (ShooterID -1) and an index past the end both start at
+                                // a random person, so order is kept within a round.
+                                if( this.ShooterID <= 0 || this.ShooterID >= shootersCount )
                                 {
                                     this.ShooterID = UnityEngine.Random.Range( 0, shootersCount );
                                 }
@@ -2236,6 +2236,13 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
 
         if ( this.VisualReloadObject )
         {
+            // The bar's runtime sprite and texture go with it.
+            SpriteRenderer imageComponent = this.VisualReloadObject.transform.GetChild( 0 ).GetComponent<SpriteRenderer>();
+            if ( imageComponent && imageComponent.sprite )
+            {
+                Destroy( imageComponent.sprite.texture );
+                Destroy( imageComponent.sprite );
+            }
             Destroy( this.VisualReloadObject );
         }
         for ( int i = this.ActiveDistantAttackSFXs.Count - 1; i >= 0; i-- )

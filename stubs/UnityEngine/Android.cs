@@ -1,5 +1,5 @@
-// Stands in for UnityEngine's Android Java bridge. No Java runs here: the answers are those of a plain phone
-// (not a TV), so the game's Android checks come out false instead of throwing.
+// Stands in for UnityEngine's Android Java bridge. No Java runs here: on Android the answers are those of a
+// plain phone (not a TV); on any other platform, as in the engine, there is no Java and making an object throws.
 using System;
 using System.Collections.Generic;
 
@@ -13,7 +13,11 @@ namespace UnityEngine
 			{ "getCurrentModeType", 1 }
 		};
 
-		public AndroidJavaObject(string className, params object[] args) { }
+		public AndroidJavaObject(string className, params object[] args)
+		{
+			if (Application.platform != RuntimePlatform.Android)
+				throw new Exception("AndroidJavaObject " + className + ": no Java on " + Application.platform);
+		}
 
 		public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName); }
 		public T Get<T>(string fieldName) { return Answer<T>(fieldName); }

@@ -92,6 +92,21 @@ public class BattleTests : GameTest
 
 	// Issue 26: the archers' arrows fly on an arc; a straight shot would look the same in `show`.
 	[Fact]
+	public void PathKeepsItsWrongStepsDimmedOnceItStopsBlinking()
+	{
+		Load("battle_1", 2);
+		var drawer = ((GameObject)Object.Instantiate(SceneKit.Prefab("LineDrawer"))).GetComponent<ELVONEXLineDrawer>();
+		drawer.SetPath(new System.Collections.ArrayList {
+			new ELVONEXLineDrawer.PathVertex { Position = new Vector3(0, 1, 0) },
+			new ELVONEXLineDrawer.PathVertex { Position = new Vector3(1, 1, 0) },
+			new ELVONEXLineDrawer.PathVertex { Position = new Vector3(2, 1, 0), Correct = false } });
+		drawer.NotifyBlinking();
+		EngineHost.Frames(5);
+		float[] alphas = drawer.GetComponentsInChildren<SpriteRenderer>().Select(r => r.color.a).ToArray();
+		Assert.Equal(new[] { 1f, 0.5f, 0.5f }, alphas);
+	}
+
+	[Fact]
 	public void ArchersArrowsFlyOnAnArc()
 	{
 		Load("battle_1", 2);

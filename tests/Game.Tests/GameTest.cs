@@ -17,7 +17,8 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", SaveRoot);
 		Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", SaveRoot);
 		Directory.CreateDirectory(SaveRoot);
-		typeof(ELVONEXGameStateController).GetField("WasDestroy", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		foreach (string flag in new[] { "WasDestroy", "WasCheckIsAndroidTV" })
+			typeof(ELVONEXGameStateController).GetField(flag, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		Scenes.Register();
 	}
 

@@ -63,6 +63,20 @@ public class MessageBoxTests : GameTest
 	}
 
 	[Fact]
+	public void MenuHiddenByABoxShowsAgainOnceTheBoxHasPlayedItsHideAnimation()
+	{
+		Load("main_menu");
+		GameObject mainPanel = ELVONEXMainMenuUI.Get().MainPanel;
+		var box = ELVONEXGenericMessageBox.Show("", "Quit?", ELVONEXGenericMessageBox.ButtonsConfigEnum.YES_NO, "", null, null, null, true, true);
+		box.gameObject.AddComponent<ELVONEXActivationAnimation>();
+		EngineHost.Frames(30);
+		Click(box.YesButton.gameObject);
+		EngineHost.Frames(30);
+		Assert.True(box == null);
+		Assert.True(mainPanel.activeSelf);
+	}
+
+	[Fact]
 	public void HintShowsOnlyWhenHintsAreOnAndHidesDuringDialogueClosedPanelsAndAFinishedGame()
 	{
 		Load("battle_1", 20);

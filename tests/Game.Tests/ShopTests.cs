@@ -42,6 +42,18 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
+	public void AnAdWithoutALockerStillResumesTheNetworkMessagesOnceItHasPlayed()
+	{
+		Load("main_menu");
+		ELVONEXPlatformController.Get().UILockerPrefab = null;
+		UnityEngine.Advertisements.Advertisement.ready = true;
+		ELVONEXPlatformController.ShowAd(true);
+		Assert.False(PhotonNetwork.isMessageQueueRunning);
+		EngineHost.Frames(90);
+		Assert.True(PhotonNetwork.isMessageQueueRunning);
+	}
+
+	[Fact]
 	public void AccountTurnsPremiumOnlyWhenTheStoreHoldsTheBalance()
 	{
 		EnterMap();

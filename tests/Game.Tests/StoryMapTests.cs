@@ -80,5 +80,10 @@ public class StoryMapTests : GameTest
 		EngineHost.Frame();
 		Assert.True(sun.activeSelf && effects[0].enabled);
 		Assert.False(rain.activeSelf);
+
+		// At half the music volume the rain's ambient settles at half its own level, 0.6.
+		ELVONEXGameStateController.Get().GameState.MusicVolume = 0.5f;
+		EngineHost.Frames(300);
+		Assert.Equal(0.3f, rain.GetComponentInChildren<AudioSource>(true).volume, 2);
 	}
 }
