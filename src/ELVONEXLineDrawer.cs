@@ -87,7 +87,6 @@ public class ELVONEXLineDrawer : MonoBehaviour {
                         } else {
                             alpha = 1;
                         }
-                        col.a = alpha;
                     }
                     Color segmentCol = SegmentColors[i];
                     if (DoBlinking) {

@@ -90,7 +90,6 @@ public class BattleTests : GameTest
 		Assert.Equal(cost + 0.018f, evaluator.CalculateEdgeCost(edge, from, to), 4);
 	}
 
-	// Issue 26: the archers' arrows fly on an arc; a straight shot would look the same in `show`.
 	[Fact]
 	public void PathKeepsItsWrongStepsDimmedOnceItStopsBlinking()
 	{
@@ -106,6 +105,7 @@ public class BattleTests : GameTest
 		Assert.Equal(new[] { 1f, 0.5f, 0.5f }, alphas);
 	}
 
+	// Issue 26: the archers' arrows fly on an arc; a straight shot would look the same in `show`.
 	[Fact]
 	public void ArchersArrowsFlyOnAnArc()
 	{
