@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Fighting a battle (issue 13): moving squads, seizing tiles and the end of the battle.
+// Fighting a battle: moving squads, seizing tiles and the end of the battle.
 public class BattleTests : GameTest
 {
 	static ELVONEXTileController Tile(int x, int y)
@@ -105,7 +105,7 @@ public class BattleTests : GameTest
 		Assert.Equal(new[] { 1f, 0.5f, 0.5f }, alphas);
 	}
 
-	// Issue 26: the archers' arrows fly on an arc; a straight shot would look the same in `show`.
+	// The archers' arrows fly on an arc; a straight shot would look the same in `show`.
 	[Fact]
 	public void ArchersArrowsFlyOnAnArc()
 	{

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// An online match (issue 17): the test plays the opponent through the Photon stand-in's host API;
+// An online match: the test plays the opponent through the Photon stand-in's host API;
 // the RPCs this side sends are read from the console, where the stand-in prints them.
 public class OnlineTests : GameTest, IDisposable
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Preparing an army before battle (issue 12): the setup phase of the battle scenes.
+// Preparing an army before battle: the setup phase of the battle scenes.
 public class SetupPhaseTests : GameTest
 {
 	// A battle scene at its setup phase, the prepare splash clicked away and the ready button usable.
