@@ -302,12 +302,12 @@ public class ELVONEXPortalItemController : MonoBehaviour
     {
         // Teleporting, self-destruct and expiry run only offline or on the Photon master client,
         // so one machine decides the outcome. Clients only animate.
-        bool bPlayOffline = true;
+        bool decidesOutcome = true;
         if (ELVONEXNetArmyController.Get())
         {
             if (!PhotonNetwork.isMasterClient)
             {
-                bPlayOffline = false;
+                decidesOutcome = false;
             }
         }
         // While loading, no teleport or expiry check runs. The timer advances only after a partner
@@ -315,7 +315,7 @@ public class ELVONEXPortalItemController : MonoBehaviour
         if (PortalLoadingTimer < PortalLoadTime)
         {
             //Disable teleport effect while loading
-            bPlayOffline = false;
+            decidesOutcome = false;
             if (PairedPortal != null && ConnectedTile)
             {
                 PortalLoadingTimer += Time.deltaTime;
@@ -331,16 +331,15 @@ public class ELVONEXPortalItemController : MonoBehaviour
                         ELVONEXSoundPlayer soundPlayer = PortalPhaseLoadingComplexAnimator.GetComponent<ELVONEXSoundPlayer>();
                         if(soundPlayer && soundPlayer.LastPlayedSoundObject)
                         {
-                            ELVONEXSoundObject sound = soundPlayer.LastPlayedSoundObject;
-                            sound.doFadeOut = true;
+                            soundPlayer.LastPlayedSoundObject.doFadeOut = true;
                         }
                        
                     }
 
-                    ELVONEXSoundPlayer soundPlayer2 = GetComponent<ELVONEXSoundPlayer>();
-                    if (soundPlayer2)
+                    ELVONEXSoundPlayer portalSoundPlayer = GetComponent<ELVONEXSoundPlayer>();
+                    if (portalSoundPlayer)
                     {
-                        soundPlayer2.PlaySoundFromList("spawn");
+                        portalSoundPlayer.PlaySoundFromList("spawn");
                     }
                     if (HelperItem && HelperItem.SpawnEffectPrefab)
                     {
@@ -403,16 +402,16 @@ public class ELVONEXPortalItemController : MonoBehaviour
         }
         // Past loading, the loading animator is hidden and the circular animation runs; before
         // that, the reverse. Each is changed only when its state differs.
-        bool doIsActive = PortalLoadingTimer >= PortalLoadTime;
-        if(this.PortalPhaseLoadingComplexAnimator && this.PortalPhaseLoadingComplexAnimator.gameObject.GetActive() == doIsActive)
+        bool isLoaded = PortalLoadingTimer >= PortalLoadTime;
+        if(this.PortalPhaseLoadingComplexAnimator && this.PortalPhaseLoadingComplexAnimator.gameObject.GetActive() == isLoaded)
         {
-            this.PortalPhaseLoadingComplexAnimator.gameObject.SetActive(doIsActive == false);
+            this.PortalPhaseLoadingComplexAnimator.gameObject.SetActive(isLoaded == false);
         }
-        if (this.MainCircularAnimation && this.MainCircularAnimation.enabled != doIsActive)
+        if (this.MainCircularAnimation && this.MainCircularAnimation.enabled != isLoaded)
         {
-            MainCircularAnimation.enabled = doIsActive;
+            MainCircularAnimation.enabled = isLoaded;
         }
-        if (bPlayOffline)
+        if (decidesOutcome)
         {
             List<ELVONEXSquadController> stepedSquads = ConnectedTile.SquadsList;
             bool wasReposition = false;
@@ -476,7 +475,7 @@ public class ELVONEXPortalItemController : MonoBehaviour
         if (ConnectedTile && PairedPortal && PortalLoadingTimer >= PortalLoadTime)
         {
             OperatingCounter += Time.deltaTime;
-            if (bPlayOffline)
+            if (decidesOutcome)
             {
                 // If another portal of the same owner sits on the same tile, this one removes
                 // itself, so a tile keeps a single portal per player.
@@ -546,7 +545,7 @@ public class ELVONEXPortalItemController : MonoBehaviour
         }
 
         //check if have to break
-        if (bPlayOffline)
+        if (decidesOutcome)
         {
             // Expiry is checked only after the counter has been advanced this frame; an
             // OperatingTime of 0 or less never expires.
@@ -593,8 +592,7 @@ public class ELVONEXPortalItemController : MonoBehaviour
         }
 
         ELVONEXTileController destTileController = ELVONEXWorldController.Get().GetTileControllerAt(destPosition);
-        ELVONEXSquadController newSquad = null;
-        newSquad = squad.TeleportToTile(destTileController, forceReposition, pairColorID);
+        squad.TeleportToTile(destTileController, forceReposition, pairColorID);
 
     }
     public static void TeleportSquad(ELVONEXSquadController squad, ELVONEXPortalItemController portal, int portalColorId)
