@@ -176,22 +176,22 @@ public class ELVONEXPoolManager : MonoBehaviour {
 					for( int i = SquadLineDrawers.Count-1 ; i >= 0 ; --i )
 					{
 						var canChoose = false ;
-						var tempObj = SquadLineDrawers[i] ;
+						var drawerObj = SquadLineDrawers[i] ;
 						
-						if( tempObj )
+						if( drawerObj )
 						{
 							if( for_player == ELVONEX_PLAYER.PLAYER2 )
 							{
-								var tempLD = tempObj.GetComponent<ELVONEXLineDrawer>() ;
-								if( tempLD && tempLD.Player == for_player )
+								var lineDrawer = drawerObj.GetComponent<ELVONEXLineDrawer>() ;
+								if( lineDrawer && lineDrawer.Player == for_player )
 								{
 									canChoose = true ;
 								}
 
 							} else {
 
-								var tempLD = tempObj.GetComponent<ELVONEXLineDrawer>() ;
-								if( tempLD && tempLD.Player != ELVONEX_PLAYER.PLAYER2 )
+								var lineDrawer = drawerObj.GetComponent<ELVONEXLineDrawer>() ;
+								if( lineDrawer && lineDrawer.Player != ELVONEX_PLAYER.PLAYER2 )
 								{
 									canChoose = true ;
 								}
@@ -201,7 +201,7 @@ public class ELVONEXPoolManager : MonoBehaviour {
 
 						if( canChoose )
 						{
-							obj = tempObj ;
+							obj = drawerObj ;
 							SquadLineDrawers.RemoveAt(i) ;
 							break ;
 						}
