@@ -166,17 +166,17 @@ public class ELVONEXNetArmyController : ELVONEXArmyController
             SetNetViewController(ELVONEXNetViewController.Get());
         }
 
-        ELVONEXHumanArmyController hac = FindObjectOfType<ELVONEXHumanArmyController>();
+        ELVONEXHumanArmyController humanArmyController = FindObjectOfType<ELVONEXHumanArmyController>();
         // The master always plays PLAYER1 and the local opponent proxy is PLAYER2. On the other
         // client the sides are swapped, and PLAYER2 is set as the leading player.
         if (PhotonNetwork.isMasterClient)
         {
-            hac.ChangePlayer(ELVONEX_PLAYER.PLAYER1);
+            humanArmyController.ChangePlayer(ELVONEX_PLAYER.PLAYER1);
             ChangePlayer(ELVONEX_PLAYER.PLAYER2);
         }
         else
         {
-            hac.ChangePlayer(ELVONEX_PLAYER.PLAYER2);
+            humanArmyController.ChangePlayer(ELVONEX_PLAYER.PLAYER2);
             ChangePlayer(ELVONEX_PLAYER.PLAYER1);
             ELVONEXWorldController.Get().SetLeadingPlayer(ELVONEX_PLAYER.PLAYER2);
         }
