@@ -568,11 +568,11 @@ public class ELVONEXWorldController : MonoBehaviour
 		ELVONEXMainSetupPhaseController setup = ELVONEXMainSetupPhaseController.Get();
 		if (IsStoryMap || (setup && setup.enabled && !setup.IsGameStarted))
 			return;
-		bool p1 = HasForces(ELVONEX_PLAYER.PLAYER1);
-		bool p2 = HasForces(ELVONEX_PLAYER.PLAYER2);
-		if (p1 && p2)
+		bool player1HasForces = HasForces(ELVONEX_PLAYER.PLAYER1);
+		bool player2HasForces = HasForces(ELVONEX_PLAYER.PLAYER2);
+		if (player1HasForces && player2HasForces)
 			return;
-		FinishGame(p1 ? ELVONEX_GAMERESULTTYPE.PLAYER1WINS : (p2 ? ELVONEX_GAMERESULTTYPE.PLAYER2WINS : ELVONEX_GAMERESULTTYPE.DRAW));
+		FinishGame(player1HasForces ? ELVONEX_GAMERESULTTYPE.PLAYER1WINS : (player2HasForces ? ELVONEX_GAMERESULTTYPE.PLAYER2WINS : ELVONEX_GAMERESULTTYPE.DRAW));
 	}
 
 	/// <summary>
