@@ -246,10 +246,10 @@ public class ELVONEXGameStateController : MonoBehaviour {
             }
             XmlSerializer serializer = new XmlSerializer(typeof(ELVONEXGameState));
 
-            StringReader XmlStr = new StringReader(saveStr);
+            StringReader saveReader = new StringReader(saveStr);
             // The StringReader is passed only for plain XML; a Base64 save string is decoded from
             // saveStr itself inside GetGameStateFromString.
-            ELVONEXGameState newState = GetGameStateFromString(saveStr, null, XmlStr);
+            ELVONEXGameState newState = GetGameStateFromString(saveStr, null, saveReader);
             if (newState != null)
             {
                 bool mergeResult = GameState.Merge(newState);
@@ -293,9 +293,9 @@ public class ELVONEXGameStateController : MonoBehaviour {
         {
             Debug.Log("OnNewCloudValues: " + values.Length);
         }
-        foreach (string str in values)
+        foreach (string key in values)
         {
-            if (str == "save")
+            if (key == "save")
             {
                 if (Trollpants.CloudOnce.CloudVariables.save != string.Empty && Trollpants.CloudOnce.CloudVariables.save != null)
                 {
@@ -306,8 +306,8 @@ public class ELVONEXGameStateController : MonoBehaviour {
                     }
                     string saveStr = Trollpants.CloudOnce.CloudVariables.save.Replace('|', '"');
                     XmlSerializer serializer = new XmlSerializer(typeof(ELVONEXGameState));
-                    StringReader XmlStr = new StringReader(saveStr);
-                    ELVONEXGameState newState = GetGameStateFromString(saveStr, null, XmlStr);
+                    StringReader saveReader = new StringReader(saveStr);
+                    ELVONEXGameState newState = GetGameStateFromString(saveStr, null, saveReader);
                     if (newState != null)
                     {
                         bool mergeResult = GameState.Merge(newState);
@@ -511,9 +511,9 @@ public class ELVONEXGameStateController : MonoBehaviour {
         }
         XmlSerializer serializer = new XmlSerializer(typeof(ELVONEXGameState));
 
-        StringWriter XmlStr = new StringWriter();
-        serializer.Serialize(XmlStr, GameState);
-        string xmlStr = XmlStr.ToString();
+        StringWriter stringWriter = new StringWriter();
+        serializer.Serialize(stringWriter, GameState);
+        string xmlStr = stringWriter.ToString();
 
         if (StateLoadAndSaveLog)
         {
@@ -596,13 +596,13 @@ public class ELVONEXGameStateController : MonoBehaviour {
 
                     string saveFile = Path.Combine(saveDir, SaveFileName);
 
-                    string xmlStr = SaveGameStateToEncodedString();
+                    string encodedStr = SaveGameStateToEncodedString();
 
                     // The buffer is sized by character count. The Base64 text is ASCII, so its
                     // UTF-8 form has exactly one byte per character.
-                    Byte[] bytes_ = new Byte[xmlStr.Length];
+                    Byte[] bytes_ = new Byte[encodedStr.Length];
 
-                    System.Text.Encoding.UTF8.GetBytes(xmlStr.ToCharArray(), 0, xmlStr.Length, bytes_, 0);
+                    System.Text.Encoding.UTF8.GetBytes(encodedStr.ToCharArray(), 0, encodedStr.Length, bytes_, 0);
 
                     // A failed write still closes the file.
                     using (FileStream stream = File.Create(saveFile))
@@ -919,7 +919,7 @@ public class ELVONEXGameStateController : MonoBehaviour {
                         // The file length is cast to int, which assumes the save is under 2 GB.
                         int fileLength = (int)stream.Length;
                         Byte[] oldBytes = new byte[fileLength];
-                        stream.Read(oldBytes, 0, (int)fileLength);
+                        stream.Read(oldBytes, 0, fileLength);
                         // The stream is rewound so a plain-XML save can be deserialized from it
                         // after being read into the byte array.
                         stream.Position = 0;
@@ -1106,13 +1106,13 @@ public class ELVONEXGameStateController : MonoBehaviour {
 
         if(Application.platform == RuntimePlatform.LinuxPlayer)
         {
-            string svDir = Path.Combine(Environment.GetFolderPath((Environment.SpecialFolder)System.Environment.SpecialFolder.LocalApplicationData), svName);
+            string svDir = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), svName);
 
-            string svToolFileName = Path.Combine(svDir, SaveFileName);
+            string svFileName = Path.Combine(svDir, SaveFileName);
 
             // A Linux save found in the older personal-folder location is moved into the new
             // folder once. The old folder is removed only if it is then empty.
-            if (!File.Exists(svToolFileName))
+            if (!File.Exists(svFileName))
             {
                 if (!Directory.Exists(svDir))
                 {
@@ -1120,14 +1120,14 @@ public class ELVONEXGameStateController : MonoBehaviour {
                 }
 
 
-                string oldFimePath = Path.Combine(Environment.GetFolderPath((Environment.SpecialFolder)System.Environment.SpecialFolder.Personal), svName);
+                string oldFimePath = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), svName);
 
                 string oldFileName = Path.Combine(oldFimePath, SaveFileName);
 
                 if (File.Exists(oldFileName))
                 {
-                    Debug.LogError("Move old save to new directory - from: " + oldFileName + " to " + svToolFileName);
-                    File.Move(oldFileName, svToolFileName);
+                    Debug.LogError("Move old save to new directory - from: " + oldFileName + " to " + svFileName);
+                    File.Move(oldFileName, svFileName);
                     string[] list = Directory.GetFiles(oldFimePath);
                     string[] directories = Directory.GetDirectories(oldFimePath);
                     if ((list == null || list.Length <= 0) && (directories == null || directories.Length <= 0))
@@ -1144,7 +1144,7 @@ public class ELVONEXGameStateController : MonoBehaviour {
             return svDir;
         }
 
-        return Path.Combine(Environment.GetFolderPath((Environment.SpecialFolder)System.Environment.SpecialFolder.Personal), svName);
+        return Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), svName);
 	}
 	
 	
@@ -1837,7 +1837,7 @@ public class ELVONEXGameStateController : MonoBehaviour {
 
         if (loadBattleMapName != string.Empty)
         {
-            bool FindBattle = false;
+            bool FoundBattle = false;
             bool LastBattleIsWon = false;
             bool FoundCampaign = false;
             if (Get().CurrentCampaign != null && Get().CurrentCampaign.NameID == storyMapScene)
@@ -1851,7 +1851,7 @@ public class ELVONEXGameStateController : MonoBehaviour {
                 {
                     if (s != null && s.NameID == loadBattleMapName)
                     {
-                        FindBattle = true;
+                        FoundBattle = true;
                         LastBattleIsWon = s.WasWon;
                         break;
                     }
@@ -1871,7 +1871,7 @@ public class ELVONEXGameStateController : MonoBehaviour {
                         {
                             if (s != null && s.NameID == loadBattleMapName)
                             {
-                                FindBattle = true;
+                                FoundBattle = true;
                                 LastBattleIsWon = s.WasWon;
                                 break;
                             }
