@@ -117,7 +117,7 @@ public class ELVONEXShopController : MonoBehaviour
 		if(ELVONEXGameStateController.Get().CurrentCampaign.NameID.Contains("GUI_MapArchetype_Scene"))
 		{
 			Debug.LogError("CreateFakeShop");
-			ELVONEXShopItem[] shopItems = GameObject.FindObjectsOfType<ELVONEXShopItem>() as ELVONEXShopItem[];
+			ELVONEXShopItem[] shopItems = GameObject.FindObjectsOfType<ELVONEXShopItem>();
 			foreach(ELVONEXShopItem si in shopItems)
 			{
 				AddNewItemToShopAssortment(si.NameID , 1);
@@ -328,11 +328,11 @@ public class ELVONEXShopController : MonoBehaviour
 	{
 		if(category_id.Length > 0)	
 		{
-			foreach(ELVONEXShopCategory sh in ShopCategories)
+			foreach(ELVONEXShopCategory shopCategory in ShopCategories)
 			{
-				if(sh.NameID == category_id)
+				if(shopCategory.NameID == category_id)
 				{
-					return sh;
+					return shopCategory;
 				}
 			}
 		}
