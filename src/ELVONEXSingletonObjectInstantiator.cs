@@ -27,22 +27,22 @@ public class ELVONEXSingletonObjectInstantiator : MonoBehaviour
 
     private void DoInstantiate()
     {
-        if (!(bool) ((Object) this.ObjectPrefab))
+        if (!this.ObjectPrefab)
             return;
-        GameObject instance = (GameObject) null;
+        GameObject instance = null;
         // An empty RequiredType always instantiates. A non-empty name that Type.GetType cannot
         // resolve instantiates nothing, so a misspelled type name silently disables spawning.
         if (this.RequiredType.Length > 0)
         {
             System.Type type = System.Type.GetType(this.RequiredType);
-            if (type != (System.Type) null)
+            if (type != null)
             {
                 // Any live object of that type, not only one created here, counts as existing and
                 // blocks the spawn.
                 Object objectToCheck = Object.FindObjectOfType(type);
-                if ((bool) objectToCheck)
+                if (objectToCheck)
                 {
-                    UnityEngine.Debug.Log((object) ("ELVONEXSingletonObjectInstantiator: " + (object) objectToCheck + " is already exist"));
+                    UnityEngine.Debug.Log("ELVONEXSingletonObjectInstantiator: " + objectToCheck + " is already exist");
                 }
                 else
                 {
@@ -54,13 +54,13 @@ public class ELVONEXSingletonObjectInstantiator : MonoBehaviour
             instance = Object.Instantiate<GameObject>(this.ObjectPrefab);
         // Reached with null when the prefab was skipped or the type was unresolved; the
         // self-destroy below then never runs.
-        if (!(bool) ((Object) instance))
+        if (!instance)
             return;
         if (this.RemoveCloneFromName)
             instance.name = instance.name.Replace("(Clone)", string.Empty);
         // Parent is set with worldPositionStays false, before copying the transform, so the copied
         // world position and rotation are applied under the new parent.
-        if (this.SetSameParent && this.transform.parent != (Transform) null)
+        if (this.SetSameParent && this.transform.parent != null)
             instance.transform.SetParent(this.transform.parent, false);
         if (this.SetSameTransform)
         {
@@ -69,9 +69,9 @@ public class ELVONEXSingletonObjectInstantiator : MonoBehaviour
             instance.transform.rotation = this.transform.rotation;
         }
         if (this.SetDontDestroyOnLoad)
-            Object.DontDestroyOnLoad((Object) instance);
+            Object.DontDestroyOnLoad(instance);
         if (!this.KillMeOnSuccess)
             return;
-        Object.Destroy((Object) this.gameObject);
+        Object.Destroy(this.gameObject);
     }
 }
