@@ -17,9 +17,9 @@ public class ELVONEXSoundPlayer : MonoBehaviour
 
     private void Awake()
     {
-        if (this.MyActivationAnimation == (Object) null)
+        if (this.MyActivationAnimation == null)
             this.MyActivationAnimation = this.GetComponent<ELVONEXActivationAnimation>();
-        if (!(this.MyButton == (Object) null))
+        if (!(this.MyButton == null))
             return;
         this.MyButton = this.GetComponent<Button>();
     }
@@ -46,14 +46,14 @@ public class ELVONEXSoundPlayer : MonoBehaviour
     {
         // With no activation animation this always plays; otherwise only in the INACTIVE or IDLE
         // state.
-        if ((Object) this.MyActivationAnimation && this.MyActivationAnimation.LastState != ELVONEXActivationAnimation.ACTIVE_STATE.INACTIVE && this.MyActivationAnimation.LastState != ELVONEXActivationAnimation.ACTIVE_STATE.IDLE)
+        if (this.MyActivationAnimation && this.MyActivationAnimation.LastState != ELVONEXActivationAnimation.ACTIVE_STATE.INACTIVE && this.MyActivationAnimation.LastState != ELVONEXActivationAnimation.ACTIVE_STATE.IDLE)
             return;
         this.PlaySoundFromList(listType);
     }
 
     public void PlaySoundFromListWhenOnDeactive(string listType)
     {
-        if ((Object) this.MyActivationAnimation && this.MyActivationAnimation.LastState != ELVONEXActivationAnimation.ACTIVE_STATE.ON_DEACTIVE)
+        if (this.MyActivationAnimation && this.MyActivationAnimation.LastState != ELVONEXActivationAnimation.ACTIVE_STATE.ON_DEACTIVE)
             return;
         this.PlaySoundFromList(listType);
     }
@@ -63,30 +63,30 @@ public class ELVONEXSoundPlayer : MonoBehaviour
         // Plays nothing while the required object is inactive or the button on this object is not
         // interactable; the same rule applies to every public play method and to the Update
         // replay.
-        if ((bool) ((Object) this.RequiredActiveObjectToPlaySounds) && !this.RequiredActiveObjectToPlaySounds.GetActive() || (bool) ((Object) this.MyButton) && !this.MyButton.interactable)
-            return (ELVONEXSoundObject) null;
+        if (this.RequiredActiveObjectToPlaySounds && !this.RequiredActiveObjectToPlaySounds.GetActive() || this.MyButton && !this.MyButton.interactable)
+            return null;
         // Reseeds the global Unity random state from elapsed real time, e.g. 1.23456 s gives seed
         // 123456; this also affects every other user of UnityEngine.Random.
         UnityEngine.Random.seed = Mathf.CeilToInt(100000f * Time.realtimeSinceStartup);
-        ELVONEXSoundObject playedSound = (ELVONEXSoundObject) null;
+        ELVONEXSoundObject playedSound = null;
         if (listType != string.Empty || play_random)
         {
-            ELVONEXSoundPlayer.SoundsListData soundsListData = (ELVONEXSoundPlayer.SoundsListData) null;
-            int num = -1;
+            ELVONEXSoundPlayer.SoundsListData soundsListData = null;
+            int randomIndex = -1;
             if (play_random)
-                num = UnityEngine.Random.Range(0, this.SoundsLists.Count);
+                randomIndex = UnityEngine.Random.Range(0, this.SoundsLists.Count);
             if (this.SoundsLists.Count > 0)
             {
                 int index = 0;
-                foreach (ELVONEXSoundPlayer.SoundsListData soundsLists in this.SoundsLists)
+                foreach (ELVONEXSoundPlayer.SoundsListData listData in this.SoundsLists)
                 {
-                    if (index == num)
-                        listType = soundsLists.Type;
+                    if (index == randomIndex)
+                        listType = listData.Type;
                     // Matching is by substring and the first hit wins, so "Click" also matches a
                     // list named "ClickLong"; list order decides ties.
-                    if (listType != string.Empty && soundsLists.Type.Contains(listType))
+                    if (listType != string.Empty && listData.Type.Contains(listType))
                     {
-                        soundsListData = soundsLists;
+                        soundsListData = listData;
                         break;
                     }
                     ++index;
@@ -97,28 +97,28 @@ public class ELVONEXSoundPlayer : MonoBehaviour
             {
                 if (soundsListData != null)
                 {
-                    if ((bool) ((Object) ELVONEXSoundManager.Get()))
+                    if (ELVONEXSoundManager.Get())
                     {
                         float ExtraVolume = 0.0f;
                         // Spreads are symmetric around the base, e.g. Volume 1 with spread 0.2
                         // gives 0.8 to 1.2; a delay spread larger than StartDelayTime can produce
                         // a negative delay.
-                        if ((double) soundsListData.VolumeRandomSpread > 0.0)
+                        if (soundsListData.VolumeRandomSpread > 0.0f)
                             ExtraVolume = UnityEngine.Random.Range(-soundsListData.VolumeRandomSpread, soundsListData.VolumeRandomSpread);
                         float ExtraDelay = 0.0f;
-                        if ((double) soundsListData.StartDelayRandomSpread > 0.0)
+                        if (soundsListData.StartDelayRandomSpread > 0.0f)
                             ExtraDelay = UnityEngine.Random.Range(-soundsListData.StartDelayRandomSpread, soundsListData.StartDelayRandomSpread);
                         // Non-3D sounds are placed at the origin; only 3D sounds use this object's
                         // position.
-                        GameObject gameObject = ELVONEXSoundManager.Get().SpawnRandomSound(soundsListData.SoundsList, soundsListData.Do3D ? this.transform.position : Vector3.zero, soundsListData.Volume + ExtraVolume, soundsListData.Do3D, soundsListData.Loop, soundsListData.FadeInTime, soundsListData.StartDelayTime + ExtraDelay, soundsListData.SoundGroup, soundsListData.DoPitch, false);
-                        if ((bool) ((Object) gameObject))
+                        GameObject spawnedSound = ELVONEXSoundManager.Get().SpawnRandomSound(soundsListData.SoundsList, soundsListData.Do3D ? this.transform.position : Vector3.zero, soundsListData.Volume + ExtraVolume, soundsListData.Do3D, soundsListData.Loop, soundsListData.FadeInTime, soundsListData.StartDelayTime + ExtraDelay, soundsListData.SoundGroup, soundsListData.DoPitch, false);
+                        if (spawnedSound)
                         {
-                            ELVONEXSoundObject component = gameObject.GetComponent<ELVONEXSoundObject>();
-                            if ((bool) ((Object) component))
+                            ELVONEXSoundObject component = spawnedSound.GetComponent<ELVONEXSoundObject>();
+                            if (component)
                             {
                                 float pitch;
                                 playedSound = component;
-                                if ((double) soundsListData.PitchRandomSpread > 0.0)
+                                if (soundsListData.PitchRandomSpread > 0.0f)
                                 {
                                     pitch = component.GetPitch() + Random.Range(-soundsListData.PitchRandomSpread, soundsListData.PitchRandomSpread);
                                     component.SetPitch(pitch);
@@ -132,16 +132,16 @@ public class ELVONEXSoundPlayer : MonoBehaviour
                         }
                     }
                 }
-                else if ((bool) ((Object) ELVONEXMainConfig.Get()) && (Object) ELVONEXMainConfig.Get().gameObject != (Object) this.gameObject)
+                else if (ELVONEXMainConfig.Get() && ELVONEXMainConfig.Get().gameObject != this.gameObject)
                 {
                     ELVONEXSoundPlayer component = ELVONEXMainConfig.Get().GetComponent<ELVONEXSoundPlayer>();
-                    if ((bool) ((Object) component) && (Object) component != (Object) this)
+                    if (component && component != this)
                         playedSound = component.PlaySoundFromListWithRandomOption(listType, false);
                 }
             }
         }
         // Last-played values change only on success, so a failed call keeps the previous record.
-        if ((bool) ((Object) playedSound))
+        if (playedSound)
         {
             this.LastPlayedSoundObject = playedSound;
             this.LastPlayedSoundListType = listType;
@@ -153,7 +153,7 @@ public class ELVONEXSoundPlayer : MonoBehaviour
     {
         // Replays the PlayOnEnable list each frame once the last sound object is destroyed. Unlike
         // OnEnable this checks only for null, so an empty name retries every frame.
-        if (!this.PlayAgainIfLastWasFinished || this.PlayOnEnable == null || !((Object) this.LastPlayedSoundObject == (Object) null))
+        if (!this.PlayAgainIfLastWasFinished || this.PlayOnEnable == null || !(this.LastPlayedSoundObject == null))
             return;
         this.PlaySoundFromListWithRandomOption(this.PlayOnEnable, false);
     }
