@@ -275,7 +275,7 @@ public class ELVONEXGenericMessageBox : MonoBehaviour
 	/// </summary>
 	public static ELVONEXGenericMessageBox GetCurrentMessageBox()
     {
-		ELVONEXGenericMessageBox ms = null;
+		ELVONEXGenericMessageBox currentBox = null;
 		if (GenericMessageBoxes.Count > 0) {
 			for (int i = GenericMessageBoxes.Count - 1; i >= 0; --i) {
 				if (GenericMessageBoxes [i] == null) {
@@ -283,14 +283,14 @@ public class ELVONEXGenericMessageBox : MonoBehaviour
 					continue;
 				}
 					
-				if (ms == null) {
+				if (currentBox == null) {
 					if (GenericMessageBoxes [i].gameObject.GetActive())
-						ms = GenericMessageBoxes [i];
+						currentBox = GenericMessageBoxes [i];
 				}
 			}
         }
 
-        return ms;
+        return currentBox;
     }
 
     /// <summary>
