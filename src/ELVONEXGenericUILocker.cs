@@ -94,7 +94,7 @@ public class ELVONEXGenericUILocker : MonoBehaviour
     /// </summary>
     public static ELVONEXGenericUILocker GetCurrentUILocker(bool skipAdsUILocker = false)
     {
-        ELVONEXGenericUILocker ms = null;
+        ELVONEXGenericUILocker currentLocker = null;
         if (GenericUILockers.Count > 0)
         {
             for (int i = GenericUILockers.Count - 1; i >= 0; --i)
@@ -111,15 +111,15 @@ public class ELVONEXGenericUILocker : MonoBehaviour
                         continue;
                 }
 
-                if (ms == null)
+                if (currentLocker == null)
                 {
                     if (GenericUILockers[i].gameObject.GetActive())
-                        ms = GenericUILockers[i];
+                        currentLocker = GenericUILockers[i];
                 }
             }
         }
 
-        return ms;
+        return currentLocker;
     }
 
     public bool IsInitialized()
