@@ -155,7 +155,7 @@ public class ELVONEXHintBox : MonoBehaviour
 
     public static ELVONEXHintBox GetCurrentHintBox()
     {
-        ELVONEXHintBox ms = null;
+        ELVONEXHintBox currentHintBox = null;
         if (HintBoxes.Count > 0)
         {
             for (int i = HintBoxes.Count - 1; i >= 0; --i)
@@ -166,15 +166,15 @@ public class ELVONEXHintBox : MonoBehaviour
                     continue;
                 }
 
-                if (ms == null)
+                if (currentHintBox == null)
                 {
                     if (HintBoxes[i].IsHintBoxActive())
-                        ms = HintBoxes[i];
+                        currentHintBox = HintBoxes[i];
                 }
             }
         }
 
-        return ms;
+        return currentHintBox;
     }
 
     public static List<ELVONEXHintBox> GetHintBoxes()
