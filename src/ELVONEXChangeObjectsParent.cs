@@ -42,9 +42,9 @@ public class ELVONEXChangeObjectsParent : MonoBehaviour
                     // Rewrites "Name(!A, B)" to "Name§A, B," so a split on the section sign gives
                     // the name, and a split on commas gives the component names, which are then
                     // trimmed of spaces.
-                    string tPar = realParentNameStr.Replace("(!", "§");
-                    tPar = tPar.Replace(")", ",");
-                    string[] splitTempParentStr = tPar.Split('§');
+                    string tempParentStr = realParentNameStr.Replace("(!", "§");
+                    tempParentStr = tempParentStr.Replace(")", ",");
+                    string[] splitTempParentStr = tempParentStr.Split('§');
 
                     realParentNameStr = splitTempParentStr[0];
                     if (splitTempParentStr.Length > 1)
