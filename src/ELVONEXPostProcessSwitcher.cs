@@ -89,19 +89,19 @@ public class ELVONEXPostProcessSwitcher : MonoBehaviour {
 
 							if( post != null )
 							{
-								bool m_IsInCurrentSet = false ;
+								bool isInCurrentSet = false ;
 								if( CurrrentPostProcessSet != null )
 								{
 									foreach( PostEffectsBase currentPost in CurrrentPostProcessSet.PostEffects ){
 
 										if( currentPost != null && post == currentPost ){
-											m_IsInCurrentSet = true ;
+											isInCurrentSet = true ;
 											break ;
 										}
 									}
 								}
 
-								if( m_IsInCurrentSet ){
+								if( isInCurrentSet ){
 									
 									if( !post.enabled ){
 										
@@ -123,19 +123,19 @@ public class ELVONEXPostProcessSwitcher : MonoBehaviour {
 							if( go != null )
 							{
 
-								bool m_IsInCurrentSet = false ;
+								bool isInCurrentSet = false ;
 								if( CurrrentPostProcessSet != null )
 								{
-									foreach( GameObject currentPost in CurrrentPostProcessSet.ObjectsToShow ){
+									foreach( GameObject currentGo in CurrrentPostProcessSet.ObjectsToShow ){
 										
-										if( currentPost != null && go == currentPost ){
-											m_IsInCurrentSet = true ;
+										if( currentGo != null && go == currentGo ){
+											isInCurrentSet = true ;
 											break ;
 										}
 									}
 								}
 
-								if( m_IsInCurrentSet ){
+								if( isInCurrentSet ){
 									
 									if( !go.GetActive() ){
 										
