@@ -15,8 +15,8 @@ public class ELVONEXFindPathCostEvaluatorForFinger : ELVONEXFindPathCostEvaluato
 		if(!Finger)
 			return false;
 		// CostEvaluatorForInput must be set whenever Finger is set, or this call fails.
-		bool BasicCost = CostEvaluatorForInput.IsEdgePossible(edge,from,to);
-		if(BasicCost&&Finger)
+		bool isPossible = CostEvaluatorForInput.IsEdgePossible(edge,from,to);
+		if(isPossible&&Finger)
 		{
 			foreach(ELVONEXTileController prevTile in Finger.TilesList)
 			{
@@ -27,7 +27,7 @@ public class ELVONEXFindPathCostEvaluatorForFinger : ELVONEXFindPathCostEvaluato
 				}
 			}
 		}
-        return BasicCost;
+        return isPossible;
     }
 	
 	public override float CalculateEdgeCost(ELVONEXWalkingEdge edge, ELVONEXWalkingVertex from, ELVONEXWalkingVertex to)

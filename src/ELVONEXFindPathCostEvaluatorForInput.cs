@@ -86,9 +86,9 @@ public class ELVONEXFindPathCostEvaluatorForInput : ELVONEXFindPathCostEvaluator
         hashValue += (edge.ConnectFrom.Index2D - edge.ConnectTo.Index2D).magnitude * 0.1f;
 		result += hashValue;
 		// A null Squad skips every squad-specific weight.
-		bool isFighting = Squad;
+		bool hasSquad = Squad;
 		
-		if(isFighting && ELVONEXMainConfig.Get().GameplaySettings.CanMoveFromEnemyToEnemyTile==false)
+		if(hasSquad && ELVONEXMainConfig.Get().GameplaySettings.CanMoveFromEnemyToEnemyTile==false)
 		{
 			if(Squad.AlwaysCanMoveOnAllTiles==false)
 			if(edge.ConnectFrom.Tile.Player!=ELVONEX_PLAYER.NEUTRAL&&
@@ -107,7 +107,7 @@ public class ELVONEXFindPathCostEvaluatorForInput : ELVONEXFindPathCostEvaluator
 			}
 		}
 		
-		if(isFighting)
+		if(hasSquad)
 		{
             if (edge.ConnectTo.Tile.Player != Squad.Player)
                 result += 0.1f;
