@@ -163,7 +163,7 @@ public class ELVONEXLineDrawer : MonoBehaviour {
                                                               nextVert.Position);
                 // Instantiate the segment.
                 if (prefab) {
-                    GameObject segment = (GameObject)Instantiate(prefab);
+                    GameObject segment = Instantiate(prefab);
                     segment.transform.position = currVert.Position;
                     segment.transform.parent = this.gameObject.transform;
                     // The next vertex is checked, not the current one, so the segment leading into
@@ -207,7 +207,7 @@ public class ELVONEXLineDrawer : MonoBehaviour {
                             // non-null here, unlike elsewhere in this class.
                             if (!tileCont.IsWater) {
                                 GameObject connectorPrefab = LeftRightSegmentConnectorPrefabs[x + y * 2];
-                                GameObject connectorGO = (GameObject)Instantiate(connectorPrefab);
+                                GameObject connectorGO = Instantiate(connectorPrefab);
                                 connectorGO.transform.position = tilePos;
                                 connectorGO.transform.parent = this.gameObject.transform;
                                 AddSegment(connectorGO, wrong);
@@ -224,7 +224,7 @@ public class ELVONEXLineDrawer : MonoBehaviour {
                             ELVONEXTileController tileCont = ELVONEXWorldController.Get().GetTileControllerAt(tilePos);
                             if (!tileCont.IsWater) {
                                 GameObject connectorPrefab = RightLeftSegmentConnectorPrefabs[x + y * 2];
-                                GameObject connectorGO = (GameObject)Instantiate(connectorPrefab);
+                                GameObject connectorGO = Instantiate(connectorPrefab);
                                 connectorGO.transform.position = tilePos;
                                 connectorGO.transform.parent = this.gameObject.transform;
                                 AddSegment(connectorGO, wrong);
@@ -241,10 +241,10 @@ public class ELVONEXLineDrawer : MonoBehaviour {
         // Paths with no owning player swap each sprite for the one named "wrong" + its name, if
         // SegmentSprites has it. Otherwise the sprite is kept.
         if (Player == ELVONEX_PLAYER.NONE && spriteRenderer) {
-            string path = "wrong" + spriteRenderer.sprite.name;
+            string wrongName = "wrong" + spriteRenderer.sprite.name;
             int len = SegmentSprites.Length;
             for (int i = 0; i < len; i++) {
-                if (SegmentSprites[i].name == path) {
+                if (SegmentSprites[i].name == wrongName) {
                     spriteRenderer.sprite = SegmentSprites[i];
                 }
             }
@@ -292,7 +292,7 @@ public class ELVONEXLineDrawer : MonoBehaviour {
                     SpriteRenderer morpher = morphers[j];
                     // Cloning happens before the clones are reparented, so a clone never contains
                     // earlier clones.
-                    GameObject morpherGO = (GameObject)Instantiate(segment.gameObject);
+                    GameObject morpherGO = Instantiate(segment.gameObject);
                     if (morpherGO) {
                         if (morpherGOs == null) {
                             morpherGOs = new List<GameObject>();
@@ -365,8 +365,8 @@ public class ELVONEXLineDrawer : MonoBehaviour {
         if (v3 == v2) {
             ind3 = -1;
         } else {
-            int actionGO1dir2 = -1;
-            float dot1to2 = -1;
+            int dir2 = -1;
+            float dot2 = -1;
             Vector3 d2 = v3 - v2;
             d2.z = 0;
             Vector3 dd2 = d2.normalized;
@@ -375,12 +375,12 @@ public class ELVONEXLineDrawer : MonoBehaviour {
                     continue;
                 }
                 float toDot = Vector3.Dot(PossibleDirections[i].normalized, dd2);
-                if (toDot >= dot1to2) {
-                    dot1to2 = toDot;
-                    actionGO1dir2 = i;
+                if (toDot >= dot2) {
+                    dot2 = toDot;
+                    dir2 = i;
                 }
             }
-            ind3 = actionGO1dir2;
+            ind3 = dir2;
         }
 
         return GetSquadPathSegmentPrefab(ind1, 4, ind3);
