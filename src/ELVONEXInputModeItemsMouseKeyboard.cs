@@ -121,7 +121,7 @@ public class ELVONEXInputModeItemsMouseKeyboard : ELVONEXInputMode
 			return false;
 		}
 
-		GameObject placed = (GameObject)Object.Instantiate(item.ItemPrefab, tile.transform.position, Quaternion.identity);
+		GameObject placed = Object.Instantiate(item.ItemPrefab, tile.transform.position, Quaternion.identity);
 		ELVONEXItem placedItem = placed.GetComponent<ELVONEXItem>();
 		if(placedItem)
 		{
