@@ -91,14 +91,14 @@ public class ELVONEXMouseKeyboardInputController : ELVONEXInputController {
             if (EventSystem.current) {
                 selectedObj = EventSystem.current.currentSelectedGameObject;
             }
-            InputField selectedisInputField = null;
+            InputField selectedInputField = null;
             if (selectedObj) {
-                selectedisInputField = selectedObj.GetComponent<InputField>();
-                if (selectedisInputField && selectedisInputField.IsActive()) {
+                selectedInputField = selectedObj.GetComponent<InputField>();
+                if (selectedInputField && selectedInputField.IsActive()) {
                     Debug.Log("inputField");
                     // Allow deactivation of input field.
                     if (upDir || downDir) {
-                        selectedisInputField.DeactivateInputField();
+                        selectedInputField.DeactivateInputField();
                         return;
                     }
                 }
@@ -113,12 +113,12 @@ public class ELVONEXMouseKeyboardInputController : ELVONEXInputController {
                     Selectable selectable = Selectable.allSelectables[i];
                     if (selectable) {
                         if (selectable.navigation.mode != Navigation.Mode.None && selectable.isActiveAndEnabled && selectable.interactable) {
-                            if (selectedisInputField && selectable.gameObject == selectedisInputField.gameObject) {
+                            if (selectedInputField && selectable.gameObject == selectedInputField.gameObject) {
                                 Debug.Log("inputField.gameObject: continue");
                                 continue;
                             }
                             Transform trans = selectable.transform;
-                            bool isOK = false;
+                            bool isHidden = false;
                             // A selectable is skipped if any ancestor has an activation animation
                             // that is not currently active.
                             while ((trans = trans.transform.parent)) {
@@ -126,12 +126,12 @@ public class ELVONEXMouseKeyboardInputController : ELVONEXInputController {
                                     ELVONEXActivationAnimation animCont = trans.GetComponent<ELVONEXActivationAnimation>();
                                     if (animCont && !ELVONEXActivationAnimation.IsObjectActive(trans.gameObject)) {
                                         Debug.Log("NonActive: " + animCont);
-                                        isOK = true;
+                                        isHidden = true;
                                         break;
                                     }
                                 }
                             }
-                            if (isOK) {
+                            if (isHidden) {
                                 continue;
                             }
                             if (!bestMatch) {
@@ -160,7 +160,7 @@ public class ELVONEXMouseKeyboardInputController : ELVONEXInputController {
                             }
                             // Coming from an input field, the first eligible selectable is taken
                             // without comparing positions.
-                            if (selectedisInputField && bestMatch) {
+                            if (selectedInputField && bestMatch) {
                                 break;
                             }
                         }
