@@ -86,7 +86,7 @@ public class ELVONEXPadController : ELVONEXInputController
 	/// </summary>
 	Vector2 VirtualCursorPosition = new Vector2(-666.0f, -666.0f);
 	Vector2 CursorOffset = Vector2.zero;
-	Vector2 LastCursorOffset = Vector2.zero;
+	Vector2 LastSnappedCursorPosition = Vector2.zero;
 	private float TimeOfMove = 0.0f;
 	private float PrevMagnitude = 0.0f;
 	
@@ -149,13 +149,13 @@ public class ELVONEXPadController : ELVONEXInputController
 		ELVONEXInputModeGame mode = GetInputMode(CYEINPUTMODE.GAME) as ELVONEXInputModeGame;
 		if(mode != null && (Player == ELVONEX_PLAYER.PLAYER2 ? mode.MyLastP2SquadPosition.x != -666.0f : mode.MyLastP1SquadPosition.x != -666.0f))
 		{
-			Vector3 mine = Camera.main.WorldToScreenPoint(mode.MyLastP1SquadPosition);
+			Vector3 squadScreenPos = Camera.main.WorldToScreenPoint(mode.MyLastP1SquadPosition);
 			if(Player == ELVONEX_PLAYER.PLAYER2)
 			{
-				mine = Camera.main.WorldToScreenPoint(mode.MyLastP2SquadPosition);
+				squadScreenPos = Camera.main.WorldToScreenPoint(mode.MyLastP2SquadPosition);
 			}
-			VirtualCursorPosition.x = mine.x;
-			VirtualCursorPosition.y = mine.y;
+			VirtualCursorPosition.x = squadScreenPos.x;
+			VirtualCursorPosition.y = squadScreenPos.y;
 			if(ELVONEXMainConfig.Get().DebugSettings.DebugGamePadInputs)Debug.LogError(VirtualCursorPosition.x);
 		}
 		else
@@ -563,15 +563,13 @@ public class ELVONEXPadController : ELVONEXInputController
 					case PAD_AXIS.LT:
 						// Generic pads have digital triggers read from the LB and RB buttons, so
 						// they report only 0 or 1.
-						bool lt = Input.GetButton(InputPrefix + "LB");
-						if(lt)
+						if(Input.GetButton(InputPrefix + "LB"))
 						{
 							return 1.0f;
 						}
 						return 0.0f;
 					case PAD_AXIS.RT:
-						bool rt = Input.GetButton(InputPrefix + "RB");
-						if(rt)
+						if(Input.GetButton(InputPrefix + "RB"))
 						{
 							return 1.0f;
 						}
@@ -2228,17 +2226,17 @@ public class ELVONEXPadController : ELVONEXInputController
 				
 				if(ELVONEXWorldController.Get() != null)
 				{
-					bool wasSomeByFreshTitleMe = false;
+					bool wasBattlePanelJustHidden = false;
 					if(ELVONEXStoryMapUI.Get() != null && ELVONEXStoryMapUI.Get().IsBattlePanelJustHidded)
 					{
-						wasSomeByFreshTitleMe = true;
+						wasBattlePanelJustHidden = true;
 					}
 					
 					// LT and RT cycle through enterable buildings and active battle tiles. LB and
 					// RB cycle through this player's squads on enterable tiles. The battle panel
 					// just closing jumps to the nearest squad.
 					bool axisShift = IsLTPressed || IsRTPressed;
-					bool ltrbShift = LBDown || RBDown || wasSomeByFreshTitleMe;
+					bool ltrbShift = LBDown || RBDown || wasBattlePanelJustHidden;
 					
 					if(axisShift || ltrbShift)
 					{
@@ -2278,7 +2276,7 @@ public class ELVONEXPadController : ELVONEXInputController
 							List<ELVONEXSquadController> items2 = new List<ELVONEXSquadController>();
 							foreach(ELVONEXSquadController sc in ELVONEXWorldController.Get().AllSquads)
 							{
-								if(sc != null && sc.Player == (ELVONEX_PLAYER)OwningPlayer && sc.SquadTile.Enterable)
+								if(sc != null && sc.Player == OwningPlayer && sc.SquadTile.Enterable)
 								{
 									items.Add(sc.transform.position);
 								}
@@ -2321,11 +2319,11 @@ public class ELVONEXPadController : ELVONEXInputController
 							{
 								Vector3 d = item - curPos;
 								d.z = 0.0f;
-								float categoryValue = d.magnitude;
-								if(CloseIndex == -1 || categoryValue < CloseValue)
+								float distance = d.magnitude;
+								if(CloseIndex == -1 || distance < CloseValue)
 								{
 									CloseIndex = IndexShift;
-									CloseValue = categoryValue;
+									CloseValue = distance;
 								}
 								
 								if(!WasTheSameTileX)
@@ -2401,11 +2399,11 @@ public class ELVONEXPadController : ELVONEXInputController
 														break;
 													}
 													
-													ELVONEXTileController item = ELVONEXWorldController.Get().GetTileControllerAt(items[IndexShift2]);
+													ELVONEXTileController itemTile = ELVONEXWorldController.Get().GetTileControllerAt(items[IndexShift2]);
 													
-													if(item != null)
+													if(itemTile != null)
 													{
-														if(bLeft && item.transform.position.x <= curTile.transform.position.x || bRight && item.transform.position.x >= curTile.transform.position.x)
+														if(bLeft && itemTile.transform.position.x <= curTile.transform.position.x || bRight && itemTile.transform.position.x >= curTile.transform.position.x)
 														{
 															CloseIndex = IndexShift2;
 															newPos = items[IndexShift2];
@@ -2449,12 +2447,12 @@ public class ELVONEXPadController : ELVONEXInputController
 							// When the snapped position changes without a stick move, such as
 							// after a jump, the virtual position adopts it so it stays in step
 							// with the visible cursor.
-							if(cursorPos.x != LastCursorOffset.x || cursorPos.y != LastCursorOffset.y)
+							if(cursorPos.x != LastSnappedCursorPosition.x || cursorPos.y != LastSnappedCursorPosition.y)
 							{
 								if(!wasSomeMove)
 								{
 									ELVONEXMainConfig.Get().TimeToHideCursor = 0.0f;
-									VirtualCursorPosition = LastCursorOffset = new Vector2(cursorPos.x, cursorPos.y);
+									VirtualCursorPosition = LastSnappedCursorPosition = new Vector2(cursorPos.x, cursorPos.y);
 								}
 							}
 						}
