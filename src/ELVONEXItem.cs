@@ -117,15 +117,15 @@ public class ELVONEXItem : MonoBehaviour {
 
             // The shadow is a clone of the label nudged down-right, tinted black and drawn behind
             // it with sorting order -1.
-            GameObject textShadowGo = (GameObject)Instantiate(textGo);
+            GameObject textShadowGo = Instantiate(textGo);
             textShadowGo.transform.parent = transform;
             textShadowGo.transform.localPosition = textGo.transform.localPosition+new Vector3(0.015f,-0.015f,0);
             textShadowGo.transform.localScale = textGo.transform.localScale;
 
             DebugTextMeshShadow = textShadowGo.GetComponent<TextMesh>();
             DebugTextMeshShadow.color = Color.black;
-            MeshRenderer Renderer = DebugTextMeshShadow.GetComponent<MeshRenderer>();
-            Renderer.sortingOrder = -1;
+            MeshRenderer shadowRenderer = DebugTextMeshShadow.GetComponent<MeshRenderer>();
+            shadowRenderer.sortingOrder = -1;
         }
 
         // Each check assigns the helper field and tests it, so every field holds its component or
@@ -171,7 +171,7 @@ public class ELVONEXItem : MonoBehaviour {
 
         if (SpawnEffectPrefab)
         {
-            GameObject S = Instantiate(SpawnEffectPrefab, transform.position, Quaternion.identity) as GameObject;
+            GameObject spawnEffect = Instantiate(SpawnEffectPrefab, transform.position, Quaternion.identity) as GameObject;
         }
     }
     void OnDisable()
@@ -220,28 +220,28 @@ public class ELVONEXItem : MonoBehaviour {
             ELVONEXWorldController.Get() && ELVONEXWorldController.Get().TimeSinceAwake > 3 &&
             DestroyEffectPrefab)
         {
-            GameObject E = Instantiate(DestroyEffectPrefab, transform.position, Quaternion.identity) as GameObject;
-            E.transform.parent = ELVONEXWorldController.Get().transform;
+            GameObject destroyEffect = Instantiate(DestroyEffectPrefab, transform.position, Quaternion.identity) as GameObject;
+            destroyEffect.transform.parent = ELVONEXWorldController.Get().transform;
 
             //Optional Generic Mutiple Color 
             if(HelperPortal)
             {
-                Transform T = transform.FindChild("VisualParts");
-                if(T != null)
-                    E.transform.position = T.position;
+                Transform visualParts = transform.FindChild("VisualParts");
+                if(visualParts != null)
+                    destroyEffect.transform.position = visualParts.position;
                 
                 // The pair colour index is only used when it falls within PairColors; a negative
                 // ID leaves the effect's own colour.
                 if(HelperPortal.CurrentPairColorID >=0 && HelperPortal.CurrentPairColorID < HelperPortal.PairColors.Count)
                 {
-                    SpriteRenderer SR = E.GetComponent<SpriteRenderer>();
-                    if(SR)
+                    SpriteRenderer effectRenderer = destroyEffect.GetComponent<SpriteRenderer>();
+                    if(effectRenderer)
                     {
                         // The result is 95% the pair's light colour and 5% the sprite's colour.
                         // Alpha is kept separate at 95% of the original, e.g. 1.0 becomes 0.95.
-                        Color C = Color.Lerp(SR.color,HelperPortal.PairColors[HelperPortal.CurrentPairColorID].LightColor,0.95f);
-                        C.a = SR.color.a*0.95f;
-                        SR.color = C;
+                        Color color = Color.Lerp(effectRenderer.color,HelperPortal.PairColors[HelperPortal.CurrentPairColorID].LightColor,0.95f);
+                        color.a = effectRenderer.color.a*0.95f;
+                        effectRenderer.color = color;
                     }
                     
                 }
