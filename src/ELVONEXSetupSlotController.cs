@@ -131,7 +131,7 @@ public class ELVONEXSetupSlotController : ELVONEXStaticObjectController
 
 	public ELVONEXFlagController SpawnSquadFlag()
 	{
-		ELVONEXFlagController sfc = null;
+		ELVONEXFlagController flagController = null;
 		GameObject flag_obj = null;
 		if(ELVONEXPoolManager.Get())
 			flag_obj = ELVONEXPoolManager.Get().Pull(ELVONEXPoolManager.ObjectType.SQUAD_FLAG,ELVONEX_PLAYER.MAX);
@@ -144,15 +144,15 @@ public class ELVONEXSetupSlotController : ELVONEXStaticObjectController
             base.Start();
 
 			flag_obj.gameObject.SetActive(true);
-			sfc = flag_obj.GetComponent<ELVONEXFlagController>();
-            sfc.Start();
+			flagController = flag_obj.GetComponent<ELVONEXFlagController>();
+            flagController.Start();
 
             // The owner is broadcast after activation because inactive objects do not receive
             // SendMessage.
             flag_obj.BroadcastMessage("SetPlayer",MyTile.Player,SendMessageOptions.DontRequireReceiver);
 		}
 
-        return sfc;
+        return flagController;
 	}
 
 	public ELVONEXBannerController SpawnBuildingBanner()
@@ -170,11 +170,11 @@ public class ELVONEXSetupSlotController : ELVONEXStaticObjectController
 
             banner_obj.gameObject.SetActive(true);
 
-			ELVONEXBannerController cbc = banner_obj.GetComponent<ELVONEXBannerController>();
+			ELVONEXBannerController bannerController = banner_obj.GetComponent<ELVONEXBannerController>();
 
             banner_obj.BroadcastMessage("SetPlayer", MyTile.Player, SendMessageOptions.DontRequireReceiver);
 
-            return cbc;
+            return bannerController;
 		}
 
         return null;
@@ -194,15 +194,15 @@ public class ELVONEXSetupSlotController : ELVONEXStaticObjectController
 	/// </summary>
 	public static void SpawnObject(GameObject assignedPrefab, Vector3 position, int quantity, ELVONEX_PLAYER player, ELVONEXSetupSlotController setupSlot = null)
 	{
-		GameObject new_building_container = null;
+		GameObject new_object_container = null;
 
 		if(assignedPrefab.GetComponent<ELVONEXBuildingController>())
 		{
-			new_building_container = ELVONEXWorldController.Get().BuildingsContainerObject;
+			new_object_container = ELVONEXWorldController.Get().BuildingsContainerObject;
 		}
 		else if(assignedPrefab.GetComponent<ELVONEXSquadController>())
 		{
-			new_building_container = ELVONEXWorldController.Get().SquadsContainerObject;
+			new_object_container = ELVONEXWorldController.Get().SquadsContainerObject;
 		}
 
 		GameObject new_object = Instantiate(assignedPrefab, position, assignedPrefab.transform.rotation) as GameObject;
@@ -225,9 +225,9 @@ public class ELVONEXSetupSlotController : ELVONEXStaticObjectController
             }
         }
 		
-		if(new_building_container)
+		if(new_object_container)
 		{
-			new_object.transform.SetParent(new_building_container.transform);
+			new_object.transform.SetParent(new_object_container.transform);
 		}
 
 		Debug.Log("Spawned Setup "+ assignedPrefab.name +" on "+ position);
@@ -361,22 +361,22 @@ public class ELVONEXSetupSlotController : ELVONEXStaticObjectController
         float alphaTemp = ((isFree) ? 1.0f : 0.5f) * forced_alpha;
         bool isAnyOtherSelected = (ELVONEXMainSetupPhaseController.Get().CurrentSelectedSlot != null && !isSelected);
 
-        Color iPColor = DefaultItemPlaceholderColor;
+        Color placeholderColor = DefaultItemPlaceholderColor;
 		if (isSelected)
         {
             sprRenderer.color = new Color(SelectedColor.r, SelectedColor.g, SelectedColor.b, alphaTemp);
-			iPColor = SelectedColor;
+			placeholderColor = SelectedColor;
 
 		}
         else if (isHover)
         {
             sprRenderer.color = new Color(HoverColor.r, HoverColor.g, HoverColor.b, alphaTemp);
-			iPColor = HoverColor;
+			placeholderColor = HoverColor;
 			
 		}
         else
         {
-            iPColor = new Color(DefaultItemPlaceholderColor.r*0.75f, DefaultItemPlaceholderColor.g*0.75f, DefaultItemPlaceholderColor.b*0.75f, DefaultItemPlaceholderColor.a);
+            placeholderColor = new Color(DefaultItemPlaceholderColor.r*0.75f, DefaultItemPlaceholderColor.g*0.75f, DefaultItemPlaceholderColor.b*0.75f, DefaultItemPlaceholderColor.a);
             // While another slot is selected, unselected slots brighten toward opaque: alpha 0.5
             // becomes 0.75.
             sprRenderer.color = new Color(DefaultColor.r, DefaultColor.g, DefaultColor.b, (isAnyOtherSelected) ? (0.5f + 0.5f*alphaTemp): alphaTemp);
@@ -387,7 +387,7 @@ public class ELVONEXSetupSlotController : ELVONEXStaticObjectController
 			// Sine maps phase 0..1 to 0..1 starting and ending at 0.5; phase 0.75 gives 1, full
 			// state colour, 0.25 gives 0, white.
 			float lerpvalue = Mathf.Sin((BlinkingDelta * 2.0f - 1.0f) * Mathf.PI) * 0.5f + 0.5f;
-			ItemPlaceholder.color = Color.Lerp(new Color(1.0f,1.0f,1.0f, 1.0f), iPColor, lerpvalue);
+			ItemPlaceholder.color = Color.Lerp(new Color(1.0f,1.0f,1.0f, 1.0f), placeholderColor, lerpvalue);
 		}
 
 		if(VisualObject)
@@ -402,7 +402,7 @@ public class ELVONEXSetupSlotController : ELVONEXStaticObjectController
 				if(spr.name.ToLower().Contains("shadow"))
 					continue;
 
-				spr.color = Color.Lerp(new Color(1.0f,1.0f,1.0f, 1.0f), iPColor, lerpvalue);
+				spr.color = Color.Lerp(new Color(1.0f,1.0f,1.0f, 1.0f), placeholderColor, lerpvalue);
 			}
 		}	
 			
