@@ -651,14 +651,14 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 		}
 
 		// Creating ui slots of setup slots for player
-		ELVONEXSetupPhaseInventory elvonexPlayerInventory = GetInventoryForPlayer(player);
-		if (elvonexPlayerInventory == null) return;
+		ELVONEXSetupPhaseInventory playerInventory = GetInventoryForPlayer(player);
+		if (playerInventory == null) return;
 
 		// The UI slot list is rebuilt from the map slots on every call, so it always matches the
 		// current player.
-		elvonexPlayerInventory.AvailableSetupPhaseSlots.Clear();
+		playerInventory.AvailableSetupPhaseSlots.Clear();
 		int totalCreated = 0;
-		foreach (ELVONEXSetupSlotController setup_slot in elvonexPlayerInventory.AvailableSetupSlotsOnMap)
+		foreach (ELVONEXSetupSlotController setup_slot in playerInventory.AvailableSetupSlotsOnMap)
 		{
 			if (setup_slot)
 			{
@@ -680,7 +680,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 					}
 					totalCreated++;
 
-					elvonexPlayerInventory.AvailableSetupPhaseSlots.Add(slot_controller);
+					playerInventory.AvailableSetupPhaseSlots.Add(slot_controller);
 				}
 			}
 		}
@@ -689,10 +689,10 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 	private void FinalPrepareItemsForPlayer(ELVONEX_PLAYER player)
 	{
 		ELVONEXItemsController items_controller = ELVONEXIngameUI.Get().GetItemsControllerForPlayer(player);
-		ELVONEXSetupPhaseInventory elvonexPlayerInventory = GetInventoryForPlayer(player);
-		if (items_controller != null && elvonexPlayerInventory != null)
+		ELVONEXSetupPhaseInventory playerInventory = GetInventoryForPlayer(player);
+		if (items_controller != null && playerInventory != null)
 		{
-			foreach (ELVONEXSetupPhaseItemCategoryData items_category in elvonexPlayerInventory.ItemsByCategory)
+			foreach (ELVONEXSetupPhaseItemCategoryData items_category in playerInventory.ItemsByCategory)
 			{
 				if (items_category.Items != null)
 				{
@@ -717,7 +717,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 				}
 			}
 
-			List<ELVONEXSetupPhaseItemData> all_items_from_items_category = elvonexPlayerInventory.GetItemsByCategory("items_category");
+			List<ELVONEXSetupPhaseItemData> all_items_from_items_category = playerInventory.GetItemsByCategory("items_category");
 			if (all_items_from_items_category != null)
 			{
 				foreach (ELVONEXSetupPhaseItemData setup_phase_item_data in all_items_from_items_category)
@@ -727,8 +727,8 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 						bool found_button_in_inventory = false;
 						foreach (GameObject item_button_in_items in items_controller.ItemsButtons)
 						{
-							ELVONEXSetupPhaseButtonsController inventory_item_controller = item_button_in_items.GetComponent<ELVONEXSetupPhaseButtonsController>();
-							if (inventory_item_controller != null && inventory_item_controller.MyInventoryItemController && setup_phase_item_data.ItemPrefab == inventory_item_controller.MyInventoryItemController.ItemPrefab)
+							ELVONEXSetupPhaseButtonsController setup_phase_buttons_controller = item_button_in_items.GetComponent<ELVONEXSetupPhaseButtonsController>();
+							if (setup_phase_buttons_controller != null && setup_phase_buttons_controller.MyInventoryItemController && setup_phase_item_data.ItemPrefab == setup_phase_buttons_controller.MyInventoryItemController.ItemPrefab)
 							{
 								found_button_in_inventory = true;
 								break;
@@ -764,7 +764,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 		}
 
 		// Start Level Helpers
-		int elvonexFreeItemsOnLevelCount = 0;
+		int totalSetupItemsCount = 0;
 		ELVONEXFreeItemsGiver[] freeItemsOnLevelObjects = FindObjectsOfType<ELVONEXFreeItemsGiver>();
 		foreach (ELVONEXFreeItemsGiver freeItemsOnLevelObject in freeItemsOnLevelObjects)
 		{
@@ -773,7 +773,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 				// Start is called here directly so the level's free items are counted before the
 				// setup slots are filled below.
 				freeItemsOnLevelObject.Start();
-				elvonexFreeItemsOnLevelCount += freeItemsOnLevelObject.GetAddedSetupSlotItemsCount();
+				totalSetupItemsCount += freeItemsOnLevelObject.GetAddedSetupSlotItemsCount();
 			}
 		}
 
@@ -796,13 +796,11 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 		ReloadAvailableSetupSlotsFromWorldForPlayer(ELVONEX_PLAYER.PLAYER2);
 
 		// Update inventory by availabe budget
-		int player1ItemCount = UpdateStateOfItemsInventoryInSetupPhaseForPlayer(ELVONEX_PLAYER.PLAYER1);
-		elvonexFreeItemsOnLevelCount += player1ItemCount;
-		int player2ItemCount = UpdateStateOfItemsInventoryInSetupPhaseForPlayer(ELVONEX_PLAYER.PLAYER2);
-		elvonexFreeItemsOnLevelCount += player2ItemCount;
-		elvonexFreeItemsOnLevelCount += ReloadMySetupsFromSave();
-		elvonexFreeItemsOnLevelCount += ReloadFreeItemsForPlayer(ELVONEX_PLAYER.PLAYER1);
-		elvonexFreeItemsOnLevelCount += ReloadFreeItemsForPlayer(ELVONEX_PLAYER.PLAYER2);
+		totalSetupItemsCount += UpdateStateOfItemsInventoryInSetupPhaseForPlayer(ELVONEX_PLAYER.PLAYER1);
+		totalSetupItemsCount += UpdateStateOfItemsInventoryInSetupPhaseForPlayer(ELVONEX_PLAYER.PLAYER2);
+		totalSetupItemsCount += ReloadMySetupsFromSave();
+		totalSetupItemsCount += ReloadFreeItemsForPlayer(ELVONEX_PLAYER.PLAYER1);
+		totalSetupItemsCount += ReloadFreeItemsForPlayer(ELVONEX_PLAYER.PLAYER2);
 
 		// Only the leading player's UI slots are built now. The other player's slots are built by
 		// SwitchCurrentPlayer or ReadyAndStart.
@@ -990,13 +988,13 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 
 						if (found_category_item)
 						{
-							GameObject category_item_button_prefab = Instantiate(CB_CategoryButtonPrefab);
-							category_item_button_prefab.transform.SetParent(CB_CategoryButtonPrefab.transform.parent, false);
-							category_item_button_prefab.gameObject.SetActive(true);
-							category_item_button_prefab.name = shop_category.NameID + "_button";
+							GameObject category_button = Instantiate(CB_CategoryButtonPrefab);
+							category_button.transform.SetParent(CB_CategoryButtonPrefab.transform.parent, false);
+							category_button.gameObject.SetActive(true);
+							category_button.name = shop_category.NameID + "_button";
 
 							// Category caption
-							Text category_text = category_item_button_prefab.GetComponentInChildren<Text>();
+							Text category_text = category_button.GetComponentInChildren<Text>();
 							if (category_text)
 							{
 								category_text.text = shop_category.GetCompiledName();
@@ -1009,7 +1007,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 								for (int i = categoryImages.Length - 1; i >= 0; i--)  // cycling from finish to start
 								{
 									Image categoryImage = categoryImages[i];
-									if (categoryImage.gameObject != category_item_button_prefab)
+									if (categoryImage.gameObject != category_button)
 									{
 										categoryImage.sprite = shop_category.ChoiceBoxCategoryButtonIcon;
 										break;
@@ -1018,7 +1016,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 							}
 
 							// Category to show on click
-							ELVONEXSetupPhaseUISlot categoryUISlot = category_item_button_prefab.GetComponent<ELVONEXSetupPhaseUISlot>();
+							ELVONEXSetupPhaseUISlot categoryUISlot = category_button.GetComponent<ELVONEXSetupPhaseUISlot>();
 							if (categoryUISlot)
 							{
 								categoryUISlot.ItemsCategoryToShow = shop_category.NameID;
@@ -1131,7 +1129,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 				{
 					continue;
 				}
-				bool is_free_item = false;
+				bool is_in_bar = false;
 				// While a bar item is selected, other bar items that already have a button in the
 				// bar are marked so they cannot be chosen twice.
 				if (CurrentSelectedItemBox && CurrentSelectedItemBox.MySetupPrefab.GetComponent<ELVONEXItem>() && item_data.MySetupController != null && item_data.MySetupController.gameObject != CurrentSelectedItemBox.gameObject)
@@ -1139,12 +1137,12 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 					ELVONEXItemsController items_controller = ELVONEXIngameUI.Get().GetItemsControllerForPlayer(CurrentPlayer);
 					if (items_controller)
 					{
-						ELVONEXSetupPhaseButtonsController[] SetupPhaseItemPrefabs = items_controller.GetComponentsInChildren<ELVONEXSetupPhaseButtonsController>();
-						foreach (ELVONEXSetupPhaseButtonsController free_item_ctrl in SetupPhaseItemPrefabs)
+						ELVONEXSetupPhaseButtonsController[] BarSlotControllers = items_controller.GetComponentsInChildren<ELVONEXSetupPhaseButtonsController>();
+						foreach (ELVONEXSetupPhaseButtonsController bar_slot_controller in BarSlotControllers)
 						{
-							if (item_data.ItemPrefab == free_item_ctrl.GetAssignedPrefab())
+							if (item_data.ItemPrefab == bar_slot_controller.GetAssignedPrefab())
 							{
-								is_free_item = true;
+								is_in_bar = true;
 								break;
 							}
 						}
@@ -1158,7 +1156,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 					{
 						// A box with nothing left stays clickable only if it is the selected one,
 						// so its count can still be lowered.
-						if (is_free_item || (item_data.AvailableQuantity <= 0 && item_data.MySetupController != CurrentSelectedItemBox))
+						if (is_in_bar || (item_data.AvailableQuantity <= 0 && item_data.MySetupController != CurrentSelectedItemBox))
 						{
 							mySelectable.interactable = false;
 						}
@@ -1347,13 +1345,13 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 		Time.timeScale = 0.0f;
 		if (InventoryForCurrentPlayer.AvailableSetupPhaseSlots != null && InventoryForCurrentPlayer.AvailableSetupPhaseSlots.Count > 0)
 		{
-			ELVONEXTileController elvonexTileController = ELVONEXWorldController.Get().GetTileControllerAt(CursorPos);
+			ELVONEXTileController tileController = ELVONEXWorldController.Get().GetTileControllerAt(CursorPos);
 
 			ELVONEXSetupSlotController setupSlotControllerOnTile = null;
 			// Hover highlights only slots on tiles the current player owns.
-			if (elvonexTileController && elvonexTileController.Player == CurrentPlayer)
+			if (tileController && tileController.Player == CurrentPlayer)
 			{
-				setupSlotControllerOnTile = elvonexTileController.SetupSlotOnTile;
+				setupSlotControllerOnTile = tileController.SetupSlotOnTile;
 			}
 
 			foreach (ELVONEXSetupPhaseButtonsController ui_slot in InventoryForCurrentPlayer.AvailableSetupPhaseSlots)
@@ -1514,8 +1512,8 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 			List<string> createdItemsToRemoveFromButtons = new List<string>();
 
 			bool wasFoundSomeItem = false;
-			ELVONEXSetupPhaseInventory elvonexPlayerInventory = GetInventoryForPlayer(forPlayer);
-			foreach (ELVONEXSetupPhaseItemCategoryData items_category in elvonexPlayerInventory.ItemsByCategory)
+			ELVONEXSetupPhaseInventory playerInventory = GetInventoryForPlayer(forPlayer);
+			foreach (ELVONEXSetupPhaseItemCategoryData items_category in playerInventory.ItemsByCategory)
 			{
 				if (items_category != null && items_category.Items.Count > 0 && items_category.CategoryNameID == "items_category")
 				{
@@ -1542,10 +1540,10 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 
 			foreach (GameObject item_button in items_controller.ItemsButtons)
 			{
-				ELVONEXInventoryItemController setupPhaseButtonsController = item_button.GetComponent<ELVONEXInventoryItemController>();
-				if (setupPhaseButtonsController && setupPhaseButtonsController.ItemPrefab)
+				ELVONEXInventoryItemController inventoryItemController = item_button.GetComponent<ELVONEXInventoryItemController>();
+				if (inventoryItemController && inventoryItemController.ItemPrefab)
 				{
-					ELVONEXItem itemController = setupPhaseButtonsController.ItemPrefab.GetComponent<ELVONEXItem>();
+					ELVONEXItem itemController = inventoryItemController.ItemPrefab.GetComponent<ELVONEXItem>();
 					if (itemController)
 					{
 						bool found_loaded_item = false;
@@ -1579,21 +1577,21 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 				createdItemsToRemoveFromButtons.Remove(createdItemsToRemoveFromButtons[i]);
 			}
 
-			for(int search_item_by_nameid = 0; search_item_by_nameid < createdItemsToReloadToControl.Count; ++search_item_by_nameid)
+			for(int reload_index = 0; reload_index < createdItemsToReloadToControl.Count; ++reload_index)
 			{
-				string search_item_nameID = createdItemsToReloadToControl[search_item_by_nameid];
+				string search_item_nameID = createdItemsToReloadToControl[reload_index];
 				// Reloading stops once the free bar buttons run out. Extra saved names are
 				// dropped.
 				if (curIndex < createdItemsToProcess.Count)
 				{
 					if (createdItemsToProcess[curIndex])
 					{
-						ELVONEXInventoryItemController setupPhaseButtonsController = createdItemsToProcess[curIndex].GetComponent<ELVONEXInventoryItemController>();
-						if (setupPhaseButtonsController)
+						ELVONEXInventoryItemController inventoryItemController = createdItemsToProcess[curIndex].GetComponent<ELVONEXInventoryItemController>();
+						if (inventoryItemController)
 						{
 							// Clicking the button opens the choice box for it, and clicking the
 							// matching box then assigns the saved item.
-							setupPhaseButtonsController.OnClick();
+							inventoryItemController.OnClick();
 							
 							ELVONEXMySetupController[] SetupFromGUI = ChoiceBox.GetComponentsInChildren<ELVONEXMySetupController>();
 							if (SetupFromGUI != null && SetupFromGUI.Length > 0)
@@ -1835,20 +1833,20 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 				LastChoosedItems.Clear();
 				// At most MaxItemsInBar buttons are saved. Buttons without a prefab still use up a
 				// place.
-				int curItemLoadingIndex = items_controller.MaxItemsInBar;
+				int buttonsLeftToSave = items_controller.MaxItemsInBar;
 				ELVONEXInventoryItemController[] children = items_controller.GetComponentsInChildren<ELVONEXInventoryItemController>();
-				foreach (ELVONEXInventoryItemController ordered_game_object in children)
+				foreach (ELVONEXInventoryItemController inventory_item_controller in children)
 				{
-					if (ordered_game_object.ItemPrefab)
+					if (inventory_item_controller.ItemPrefab)
 					{
-						ELVONEXItem itemPrefabController = ordered_game_object.ItemPrefab.GetComponent<ELVONEXItem>();
+						ELVONEXItem itemPrefabController = inventory_item_controller.ItemPrefab.GetComponent<ELVONEXItem>();
 						if (itemPrefabController)
 						{
 							LastChoosedItems.Add(itemPrefabController.NameID);
 						}	
 					}
-					curItemLoadingIndex--;
-					if (curItemLoadingIndex <= 0)
+					buttonsLeftToSave--;
+					if (buttonsLeftToSave <= 0)
 					{
 						break;
 					}
@@ -2088,11 +2086,11 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 		PreviousSelectedSlot = CurrentSelectedSlot;
 
 		CursorPos = worldPos;
-		ELVONEXTileController elvonexTileController = ELVONEXWorldController.Get().GetTileControllerAt(CursorPos);
+		ELVONEXTileController tileController = ELVONEXWorldController.Get().GetTileControllerAt(CursorPos);
 		ELVONEXSetupSlotController setupSlotControllerOnTile = null;
-		if (elvonexTileController)
+		if (tileController)
 		{
-			setupSlotControllerOnTile = elvonexTileController.SetupSlotOnTile;
+			setupSlotControllerOnTile = tileController.SetupSlotOnTile;
 			if (setupSlotControllerOnTile)
 			{
 				foreach (ELVONEXSetupPhaseButtonsController ui_slot in InventoryForCurrentPlayer.AvailableSetupPhaseSlots)
@@ -2113,7 +2111,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 			}
 		}
 		// A click off a slot always clears the selection.
-		if (!elvonexTileController || !setupSlotControllerOnTile)
+		if (!tileController || !setupSlotControllerOnTile)
 		{
 			CurrentSelectedSlot = null;
 		}
@@ -2153,7 +2151,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 			int resultAvailableItemCount = 0;
 
 			GameObject playerSetupObjects = null;
-			Sprite sprt = null;
+			Sprite sprite = null;
 			GameObject visual_parts = null;
 			bool was_found_item = false;
 			if (selected_prefab.GetComponent<ELVONEXBuildingController>())
@@ -2174,23 +2172,23 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 							
 								if (item_data.ShopItemLink)
 								{
-									Transform setup_mesh_rt = item_data.ItemPrefab.transform.FindChild("VisualParts");
-									if (setup_mesh_rt)
+									Transform visual_parts_transform = item_data.ItemPrefab.transform.FindChild("VisualParts");
+									if (visual_parts_transform)
 									{
-										visual_parts = setup_mesh_rt.gameObject;
+										visual_parts = visual_parts_transform.gameObject;
 									}
 									else if (CurrentPlayer == ELVONEX_PLAYER.PLAYER2 && item_data.ShopItemLink.IconBigGeneria)
 									{
-										sprt = item_data.ShopItemLink.IconBigGeneria;
+										sprite = item_data.ShopItemLink.IconBigGeneria;
 									}
 									else
 									{
-										sprt = item_data.ShopItemLink.IconBig;
+										sprite = item_data.ShopItemLink.IconBig;
 									}
 								}
 								else
 								{
-									sprt = item_data.ItemPrefab.GetComponent<ELVONEXBuildingController>().SetupPhaseImage;
+									sprite = item_data.ItemPrefab.GetComponent<ELVONEXBuildingController>().SetupPhaseImage;
 								}
 								// Buildings move in steps of exactly 1, so a building slot holds
 								// at most one.
@@ -2235,16 +2233,16 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 								{
 									if (CurrentPlayer == ELVONEX_PLAYER.PLAYER2 && item_data.ShopItemLink.IconBigGeneria)
 									{
-										sprt = item_data.ShopItemLink.IconBigGeneria;
+										sprite = item_data.ShopItemLink.IconBigGeneria;
 									}
 									else
 									{
-										sprt = item_data.ShopItemLink.IconBig;
+										sprite = item_data.ShopItemLink.IconBig;
 									}
 								}
 								else
 								{
-									sprt = item_data.ItemPrefab.GetComponent<ELVONEXSquadController>().GetComponent<SpriteRenderer>().sprite;
+									sprite = item_data.ItemPrefab.GetComponent<ELVONEXSquadController>().GetComponent<SpriteRenderer>().sprite;
 								}
 
 								// Example with a cap of 20, a slot holding 15 and a request of
@@ -2307,11 +2305,11 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 
 								if (item_data.ShopItemLink)
 								{
-									sprt = item_data.ShopItemLink.IconBig;
+									sprite = item_data.ShopItemLink.IconBig;
 								}
 								else
 								{
-									sprt = item_data.ItemPrefab.GetComponent<ELVONEXItem>().ItemBigSprite;
+									sprite = item_data.ItemPrefab.GetComponent<ELVONEXItem>().ItemBigSprite;
 								}
 
 								// Example: a per-battle max of 3 and a bar slot limit of 2 allow
@@ -2401,7 +2399,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 			// The quantity is set again after the prefab changes so the slot can apply that
 			// prefab's limits.
 			CurrentSelectedSlot.SetQuantity(CurrentSelectedSlot.GetQuantity()); // prefab min check
-			CurrentSelectedSlot.SetNewSprite(sprt);
+			CurrentSelectedSlot.SetNewSprite(sprite);
 
 			if (CurrentSelectedSlot.ConnectedSetupSlotControllerFromMap)
 			{
@@ -2452,12 +2450,12 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 			Debug.Log("ReleaseSlots for player " + player);
 		}
 
-		ELVONEXSetupPhaseInventory elvonexPlayerInventory = GetInventoryForPlayer(player);
+		ELVONEXSetupPhaseInventory playerInventory = GetInventoryForPlayer(player);
 		// The selection is dropped because the slots it could point to are destroyed below.
 		CurrentSelectedSlot = null;
-		if (elvonexPlayerInventory != null)
+		if (playerInventory != null)
 		{
-			foreach (ELVONEXSetupPhaseButtonsController ui_slot in elvonexPlayerInventory.AvailableSetupPhaseSlots)
+			foreach (ELVONEXSetupPhaseButtonsController ui_slot in playerInventory.AvailableSetupPhaseSlots)
 			{
 				if (!ui_slot)
 				{
@@ -2510,7 +2508,7 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 			}
 			// After release the player has no UI slots, so the input and click handlers above
 			// return early.
-			elvonexPlayerInventory.AvailableSetupPhaseSlots.Clear();
+			playerInventory.AvailableSetupPhaseSlots.Clear();
 		}
 	}
 
