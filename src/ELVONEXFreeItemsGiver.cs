@@ -80,7 +80,7 @@ public class ELVONEXFreeItemsGiver:MonoBehaviour
         FreeItemsSelected = FreeItemsToGiveOnFreeAccount;
 
       if(ELVONEXNetController.Get() && ELVONEXNetArmyController.Get())      {
-        List<string> AvailableTroopNames = ELVONEXMainConfig.Get().GetAllowedItemsForCurrentMatch();
+        List<string> AllowedItemNames = ELVONEXMainConfig.Get().GetAllowedItemsForCurrentMatch();
         if(FreeItemsSelected.Count>0)        {
           // Iterates backwards so RemoveAt does not shift entries not yet visited; this removes
           // items from the serialized list itself.
@@ -88,7 +88,7 @@ public class ELVONEXFreeItemsGiver:MonoBehaviour
           {
             if(FreeItemsSelected[ItemsI].ItemPrefab)            {
               ELVONEXItem foundItem = FreeItemsSelected[ItemsI].ItemPrefab.GetComponent<ELVONEXItem>();
-              if(foundItem && !AvailableTroopNames.Contains(foundItem.NameID))
+              if(foundItem && !AllowedItemNames.Contains(foundItem.NameID))
                 FreeItemsSelected.RemoveAt(ItemsI);
             }
           }
