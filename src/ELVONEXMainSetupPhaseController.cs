@@ -1593,17 +1593,17 @@ public class ELVONEXMainSetupPhaseController : MonoBehaviour
 							// matching box then assigns the saved item.
 							inventoryItemController.OnClick();
 							
-							ELVONEXMySetupController[] SetupFromGUI = ChoiceBox.GetComponentsInChildren<ELVONEXMySetupController>();
-							if (SetupFromGUI != null && SetupFromGUI.Length > 0)
+							ELVONEXMySetupController[] SetupBoxes = ChoiceBox.GetComponentsInChildren<ELVONEXMySetupController>();
+							if (SetupBoxes != null && SetupBoxes.Length > 0)
 							{
-								foreach (ELVONEXMySetupController SetFromGUI in SetupFromGUI)
+								foreach (ELVONEXMySetupController SetupBox in SetupBoxes)
 								{
-									if (SetFromGUI && SetFromGUI.MySetupPrefab)
+									if (SetupBox && SetupBox.MySetupPrefab)
 									{
-										ELVONEXItem itemController = SetFromGUI.MySetupPrefab.GetComponent<ELVONEXItem>();
+										ELVONEXItem itemController = SetupBox.MySetupPrefab.GetComponent<ELVONEXItem>();
 										if (itemController && itemController.NameID == search_item_nameID)
 										{
-											SetFromGUI.OnClick();
+											SetupBox.OnClick();
 											break;
 										}
 									}
