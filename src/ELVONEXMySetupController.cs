@@ -82,17 +82,17 @@ public class ELVONEXMySetupController : MonoBehaviour {
 
         SetName(MyName);
             
-        int AssignedQuantity = 0;
+        int RemainingCount = 0;
         // 999999 asks for as many as possible. The controller presumably caps it at what is
         // available. Passing 0 only re-queries the slot.
         if(ShouldRefreshSlotInfo) {
-            AssignedQuantity = ELVONEXMainSetupPhaseController.Get().SetupSelectedSlot(MySetupPrefab, 999999, false);
+            RemainingCount = ELVONEXMainSetupPhaseController.Get().SetupSelectedSlot(MySetupPrefab, 999999, false);
         } else {
-            AssignedQuantity = ELVONEXMainSetupPhaseController.Get().SetupSelectedSlot(MySetupPrefab, 0, false);
+            RemainingCount = ELVONEXMainSetupPhaseController.Get().SetupSelectedSlot(MySetupPrefab, 0, false);
         }
         // A negative result means nothing was assigned, so the box keeps showing its own count.
-        if(AssignedQuantity >= 0) {
-            SetCount(AssignedQuantity);
+        if(RemainingCount >= 0) {
+            SetCount(RemainingCount);
         } else {
             SetCount(AvailableCount);            
         }
