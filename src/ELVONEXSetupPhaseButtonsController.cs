@@ -135,7 +135,7 @@ public class ELVONEXSetupPhaseButtonsController : MonoBehaviour {
 
                 // An empty slot opens the first category that still has stock: buildings first,
                 // then squads. If neither has stock, no box opens.
-                bool ShouldShowChoiceBox = false;
+                bool IsChoiceBoxShown = false;
 
                 List<ELVONEXMainSetupPhaseController.ELVONEXSetupPhaseItemData> TempList = ELVONEXMainSetupPhaseController.Get().GetInventoryForCurrentPlayer().GetItemsByCategory("buildings_category");
                 if(TempList!=null && TempList.Count>0) {
@@ -143,20 +143,20 @@ public class ELVONEXSetupPhaseButtonsController : MonoBehaviour {
                         if(ItemData.AvailableQuantity>0) {
                             LastShownCategory = "buildings_category";
                             ELVONEXMainSetupPhaseController.Get().ShowChoiceBox(LastShownCategory);
-                            ShouldShowChoiceBox = true;
+                            IsChoiceBoxShown = true;
                             break;
                         }
                     }
                 }
 
-                if(!ShouldShowChoiceBox) {
+                if(!IsChoiceBoxShown) {
                     TempList = ELVONEXMainSetupPhaseController.Get().GetInventoryForCurrentPlayer().GetItemsByCategory("squads_category");
                     if(TempList!=null && TempList.Count > 0) {
                         foreach (ELVONEXMainSetupPhaseController.ELVONEXSetupPhaseItemData ItemData in TempList) {
                             if(ItemData.AvailableQuantity>0) {
                                 LastShownCategory = "squads_category";
                                 ELVONEXMainSetupPhaseController.Get().ShowChoiceBox("squads_category");
-                                ShouldShowChoiceBox = true;
+                                IsChoiceBoxShown = true;
                                 break;
                             }
                         }
