@@ -20,8 +20,8 @@ public partial class ELVONEXSquadController:MonoBehaviour
 		// Any other squad on this tile with a player other than NONE cancels the move.
 		List<ELVONEXSquadController> squadControllers=ELVONEXWorldController.Get().GetSquadAt(gameObject.transform.position,false);
 		if (squadControllers != null) {
-			for(int s1=0;s1<squadControllers.Count;++s1) {
-				ELVONEXSquadController squadController=squadControllers[s1];
+			for(int i=0;i<squadControllers.Count;++i) {
+				ELVONEXSquadController squadController=squadControllers[i];
 				if(squadController==this) continue;
 				if(squadController.Player==ELVONEX_PLAYER.NONE) continue;
 				return;
@@ -34,8 +34,8 @@ public partial class ELVONEXSquadController:MonoBehaviour
 		Path.Clear();		
 		for(int i=0;i<tileIndexes.Length-1;++i) {
 			List<ELVONEXPathVertex> path=ELVONEXWorldController.Get().WalkingGraph.FindPath(tileIndexes[i],tileIndexes[i+1],Player,1f,null,0f);
-			for(int s1=0;s1<path.Count;++s1) {
-				ELVONEXPathVertex pathVertex=path[s1];
+			for(int j=0;j<path.Count;++j) {
+				ELVONEXPathVertex pathVertex=path[j];
 				if(Path.Contains(pathVertex.Vertex.Position)==false) {					
 					Path.Add(pathVertex.Vertex.Position);
 				}
@@ -55,8 +55,8 @@ public partial class ELVONEXSquadController:MonoBehaviour
 		}
 		List<ELVONEXSquadController> squadControllers=ELVONEXWorldController.Get().GetSquadAt(gameObject.transform.position,false);
 		if (squadControllers != null) {
-			for(int s1=0;s1<squadControllers.Count;++s1) {
-				ELVONEXSquadController squadController=squadControllers[s1];
+			for(int i=0;i<squadControllers.Count;++i) {
+				ELVONEXSquadController squadController=squadControllers[i];
 				if(squadController==this) continue;
 				if(squadController.Player==ELVONEX_PLAYER.NONE) continue;
 				// Unlike the other movement entry points, a squad of the same player may share the
@@ -90,14 +90,14 @@ public partial class ELVONEXSquadController:MonoBehaviour
 		// Scans the 3x3 neighbourhood, centre skipped, rows from y=+1 down to y=-1 and columns in
 		// the order +1, -1, 0. Earlier tiles get a lower priority value, so the order only breaks
 		// near-ties in the score.
-		for(int i=1;i>=-1;--i) {
-			for(int s1=2;s1>=0;--s1) {
-				int X=0;
-				if(s1==0) X=0;
-				else if(s1==1) X=-1;
-				else if(s1==2) X=1;
-				if(X==0 && i==0) continue;
-				Vector3 testPos=transform.position+new Vector3(X,i,0);				
+		for(int y=1;y>=-1;--y) {
+			for(int column=2;column>=0;--column) {
+				int x=0;
+				if(column==0) x=0;
+				else if(column==1) x=-1;
+				else if(column==2) x=1;
+				if(x==0 && y==0) continue;
+				Vector3 testPos=transform.position+new Vector3(x,y,0);				
 				ELVONEXTileController tileController=ELVONEXWorldController.Get().GetTileControllerAt(testPos);
 				if(tileController && tileController.Enterable) {
 					// Score = order*0.1 plus bonuses: own player 1, unowned 0.5, neutral 0.25, no
@@ -292,8 +292,8 @@ public partial class ELVONEXSquadController:MonoBehaviour
 		// forceToSplit skips the shared-tile check. TeleportToTile relies on this to leave a tile
 		// it shares with others.
 		if (forceToSplit==false && squadControllers != null) {
-			for(int s1=0;s1<squadControllers.Count;++s1) {
-				ELVONEXSquadController squadController=squadControllers[s1];
+			for(int i=0;i<squadControllers.Count;++i) {
+				ELVONEXSquadController squadController=squadControllers[i];
 				if(squadController==this) continue;
 				if(squadController.Player==ELVONEX_PLAYER.NONE) continue;
 				return this;
