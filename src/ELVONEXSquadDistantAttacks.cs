@@ -281,10 +281,10 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                 pos.y += offsetTile.y;
 
 
-                GameObject go = Instantiate( this.AttackTargetEffect, pos, transform.rotation ) as GameObject;
-                go.transform.parent = gameObject.transform;
-                this.DistantAttackEffectTargets.Add( go );
-                go.SetActive( false );
+                GameObject marker = Instantiate( this.AttackTargetEffect, pos, transform.rotation ) as GameObject;
+                marker.transform.parent = gameObject.transform;
+                this.DistantAttackEffectTargets.Add( marker );
+                marker.SetActive( false );
             }
         }
 
@@ -328,11 +328,11 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
             ELVONEXSquadDistantAttacks[] allActiveDistantAttacks = OwnerSquad.GetAllActiveDistantAttacks();
             if( allActiveDistantAttacks != null )
             {
-                foreach( ELVONEXSquadDistantAttacks hackThis in allActiveDistantAttacks )
+                foreach( ELVONEXSquadDistantAttacks otherAttacks in allActiveDistantAttacks )
                 {
-                    if (hackThis != this && hackThis.VisualReloadObject )
+                    if (otherAttacks != this && otherAttacks.VisualReloadObject )
                     {
-                        this.VisualReloadObject = hackThis.VisualReloadObject;
+                        this.VisualReloadObject = otherAttacks.VisualReloadObject;
                         break;
                     }
                 }
@@ -362,14 +362,14 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
 
         if( this.OwnerSquad )
         {
-            ELVONEXSquadPersonController personToAttack = null;
+            ELVONEXSquadPersonController firstPerson = null;
             if( this.OwnerSquad.People.Count > 0 )
             {
-                personToAttack = this.OwnerSquad.People.First.Value;
+                firstPerson = this.OwnerSquad.People.First.Value;
             }
             else if( this.OwnerSquad.InactivePeople.Count > 0 )
             {
-                personToAttack = this.OwnerSquad.InactivePeople.First.Value;
+                firstPerson = this.OwnerSquad.InactivePeople.First.Value;
             }
         }
     }
@@ -544,7 +544,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
     /// Passes the reload progress to the squad flag. Once the flag shows it, the separate reload
     /// object is hidden.
     /// </summary>
-    private void UpdateFlagGraphics(float delta)
+    private void UpdateFlagGraphics(float progress)
     {
         if( this.OwnerSquad && this.OwnerSquad.SquadFlag && this.VisualReloadObject )
         {
@@ -554,7 +554,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
             {
                 flag.SetIsProgressBar( this.VisualReloadObject && IsVisibleDistantAttackFlag, false );
 
-                flag.SetProgressBarPlayer( this.OwnerSquad.Player, this.OwnerSquad.IsUnderBlocking() && !( flag.GetLastValue == delta ) );
+                flag.SetProgressBarPlayer( this.OwnerSquad.Player, this.OwnerSquad.IsUnderBlocking() && !( flag.GetLastValue == progress ) );
 
                 if( this.VisualReloadObject && IsVisibleDistantAttackFlag )
                 {
@@ -562,13 +562,13 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
 
                     // This reads MyTile without a null check, so MyTile has to be set through
                     // EnterTile before the flag bar is visible.
-                    bool inConstruction = MyTile.BuildingOnTile && MyTile.BuildingOnTile.HelperSquadSpawn && !MyTile.BuildingOnTile.Incomplete && MyTile.Player == this.OwnerSquad.Player;
+                    bool inOwnSpawnBuilding = MyTile.BuildingOnTile && MyTile.BuildingOnTile.HelperSquadSpawn && !MyTile.BuildingOnTile.Incomplete && MyTile.Player == this.OwnerSquad.Player;
 
                     // Inside its own finished spawn building, a full bar (1) is not passed on, so
                     // the flag keeps its previous value.
-                    if ( delta < 1 || !inConstruction )
+                    if ( progress < 1 || !inOwnSpawnBuilding )
                     {
-                        flag.SetProgressBarValue( delta ); //Set progress bar
+                        flag.SetProgressBarValue( progress ); //Set progress bar
                     }
 
                     if ( this.VisualReloadObject.GetActive() )
@@ -648,10 +648,10 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
 
             for( int i = 0; i < MyTile.AllSquadsList.Count; i++ )
             {
-                ELVONEXSquadController cont = MyTile.AllSquadsList[i];
-                if( cont.ThisDummy )
+                ELVONEXSquadController squadOnTile = MyTile.AllSquadsList[i];
+                if( squadOnTile.ThisDummy )
                 {
-                    if ( cont.Player != ownerSquad.Player )
+                    if ( squadOnTile.Player != ownerSquad.Player )
                     {
                         someoneDummyOnMyTile = true;
                     }
@@ -773,7 +773,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
             }
 
 
-            bool IsFirstDistantAttackSerie = false;
+            bool onlyProvokingSquads = false;
 
             int index = -1;
 
@@ -796,7 +796,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
 
                     // The current target is kept first if it is still on an attacked tile. It sets
                     // minDistance, so a new squad has to be at least as close to replace it.
-                    if ( this.CurrentTargetSquad && CurrentTargetSquad != ownerSquad && ( !IsFirstDistantAttackSerie || CurrentTargetSquad.ProvokeDistantAttacks ) )
+                    if ( this.CurrentTargetSquad && CurrentTargetSquad != ownerSquad && ( !onlyProvokingSquads || CurrentTargetSquad.ProvokeDistantAttacks ) )
                     {
                         SquadToAttack = this.CurrentTargetSquad;
                         for ( int i = 0; i < distantAttacksCount; i++ )
@@ -808,23 +808,23 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                             {
                                 for ( int j = 0; j < SquadsAt.Count; j++ )
                                 {
-                                    ELVONEXSquadController Squ = SquadsAt[j];
-                                    if ( Squ == SquadToAttack )
+                                    ELVONEXSquadController squad = SquadsAt[j];
+                                    if ( squad == SquadToAttack )
                                     {
                                         index = indexPeople = i;
-                                        personSquadToAttack = SquadToAttack = Squ;
+                                        personSquadToAttack = SquadToAttack = squad;
 
                                         // Diagonal distances are divided by sqrt 2 so that a
                                         // diagonal tile counts like an orthogonal one. Example:
                                         // offset (1,1) has length 1.41, which becomes 1.
-                                        Vector3 posMy = CurrentTargetSquadPositionForDistantAttack - Squ.AvargePeoplePosition;
-                                        posMy.z = 0;
-                                        Vector3 normV = posMy.normalized;
-                                        if( Mathf.Abs( normV.x * normV.y ) >= 0.25f )
+                                        Vector3 offset = CurrentTargetSquadPositionForDistantAttack - squad.AvargePeoplePosition;
+                                        offset.z = 0;
+                                        Vector3 direction = offset.normalized;
+                                        if( Mathf.Abs( direction.x * direction.y ) >= 0.25f )
                                         {
-                                            posMy /= Mathf.Sqrt( 2 );
+                                            offset /= Mathf.Sqrt( 2 );
                                         }
-                                        float dist = posMy.magnitude;
+                                        float dist = offset.magnitude;
 
                                         minDistance = dist;
                                         CurrentTargetPos = SquadToAttack.transform.position;
@@ -854,74 +854,74 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                         List<ELVONEXSquadController> SquadsAt = ELVONEXWorldController.Get().GetSquadAt(DistantAttackPos, this.ThisIsBounceAttack?false:true);
                         if ( SquadsAt != null )
                         {
-                            for( int SquConIndex = 0; SquConIndex < SquadsAt.Count; SquConIndex++ )
+                            for( int j = 0; j < SquadsAt.Count; j++ )
                             {
-                                ELVONEXSquadController Squ = SquadsAt[SquConIndex];
+                                ELVONEXSquadController squad = SquadsAt[j];
 
-                                if ( IsFirstDistantAttackSerie && !Squ.ProvokeDistantAttacks )  continue;
+                                if ( onlyProvokingSquads && !squad.ProvokeDistantAttacks )  continue;
 
 
                                 // A flying dragon never strikes the same squad twice during one
                                 // flight.
-                                bool isDragonEat = true;
+                                bool notYetStruck = true;
                                 ELVONEXSquadDragonBoss dragon = ownerSquad.ThisDragon;
                                 if ( dragon && dragon.IsDuringFly )
                                 {
-                                    foreach( ELVONEXSquadController squadInDragon in dragon.KilledSquadsDuringFly )
+                                    foreach( ELVONEXSquadController killedSquad in dragon.KilledSquadsDuringFly )
                                     {
-                                        if ( squadInDragon == Squ )
+                                        if ( killedSquad == squad )
                                         {
-                                            isDragonEat = false;
+                                            notYetStruck = false;
                                             break;
                                         }
                                     }
                                 }
 
-                                if ( !isDragonEat ) continue;
+                                if ( !notYetStruck ) continue;
 
                                 // Before locking onto a target, a non-dragon skips squads whose
                                 // people are not yet inside the tile square (±0.5).
-                                if ( !this.HasTargetForDistantAttack && !ownerSquad.ThisDragon && ( Squ.AvargePeoplePosition.x < DistantAttackPos.x - 0.5f || Squ.AvargePeoplePosition.x > DistantAttackPos.x + 0.5f ||
-                                    Squ.AvargePeoplePosition.y < DistantAttackPos.y - 0.5f || Squ.AvargePeoplePosition.y > DistantAttackPos.y + 0.5f ) )
+                                if ( !this.HasTargetForDistantAttack && !ownerSquad.ThisDragon && ( squad.AvargePeoplePosition.x < DistantAttackPos.x - 0.5f || squad.AvargePeoplePosition.x > DistantAttackPos.x + 0.5f ||
+                                    squad.AvargePeoplePosition.y < DistantAttackPos.y - 0.5f || squad.AvargePeoplePosition.y > DistantAttackPos.y + 0.5f ) )
                                 {
                                     continue;
                                 }
 
-                                if ( Squ.Player != ownerSquad.Player )
+                                if ( squad.Player != ownerSquad.Player )
                                 {
                                     // The dragon's own check, whether a squad is valid to attack,
                                     // is applied on top.
-                                    if ( !ownerSquad.ThisIsDragon || !Squ.CanMeleeWithHis )
+                                    if ( !ownerSquad.ThisIsDragon || !squad.CanMeleeWithHis )
                                     {
                                         // Valid if the enemy has active people, or has inactive
                                         // people when targets in motion are attacked, or is moving
                                         // or has inactive people while BlockDistantAttackTarget is
                                         // on.
-                                        if ( (Squ.MovementPath.Count > 0 || Squ.IsDuringMovement || Squ.InactivePeople.Count > 0) && this.BlockDistantAttackTarget
-                                            || (Squ.People.Count > 0 || AttackTargetsInMove && Squ.InactivePeople.Count > 0 ) ) //they move OR someone on squad
+                                        if ( (squad.MovementPath.Count > 0 || squad.IsDuringMovement || squad.InactivePeople.Count > 0) && this.BlockDistantAttackTarget
+                                            || (squad.People.Count > 0 || AttackTargetsInMove && squad.InactivePeople.Count > 0 ) ) //they move OR someone on squad
                                         {
-                                            if ( Squ.Player != ELVONEX_PLAYER.NONE || Squ.ThisDragon )  //enemy
+                                            if ( squad.Player != ELVONEX_PLAYER.NONE || squad.ThisDragon )  //enemy
                                             {
-                                                if ( !ownerSquad.ThisDragon || !ownerSquad.ThisDragon.BaitSquadType.Contains( Squ.SquadType )
-                                                    && ( !this.AttackInMove || ( this.AttackInMove && ownerSquad.People.Count > 0 && !ownerSquad.IsUnderBlocking() && ownerSquad.MovementPath.Count > 0 || (ownerSquad.InactivePeople.Count <= 0 || Squ.SquadTile == ownerSquad.SquadTile ) ) ) )
+                                                if ( !ownerSquad.ThisDragon || !ownerSquad.ThisDragon.BaitSquadType.Contains( squad.SquadType )
+                                                    && ( !this.AttackInMove || ( this.AttackInMove && ownerSquad.People.Count > 0 && !ownerSquad.IsUnderBlocking() && ownerSquad.MovementPath.Count > 0 || (ownerSquad.InactivePeople.Count <= 0 || squad.SquadTile == ownerSquad.SquadTile ) ) ) )
                                                 {
-                                                    Vector3 posMy = CurrentTargetSquadPositionForDistantAttack - Squ.AvargePeoplePosition;
-                                                    posMy.z = 0;
-                                                    Vector3 normV = posMy.normalized;
-                                                    if( Mathf.Abs( normV.x * normV.y ) >= 0.25f )
+                                                    Vector3 offset = CurrentTargetSquadPositionForDistantAttack - squad.AvargePeoplePosition;
+                                                    offset.z = 0;
+                                                    Vector3 direction = offset.normalized;
+                                                    if( Mathf.Abs( direction.x * direction.y ) >= 0.25f )
                                                     {
-                                                        posMy /= Mathf.Sqrt( 2 );
+                                                        offset /= Mathf.Sqrt( 2 );
                                                     }
-                                                    float dist = posMy.magnitude;
+                                                    float dist = offset.magnitude;
                                                     // The distance gap is rounded to 0.1, so squads
                                                     // closer by less than about 0.05 count as equally
                                                     // close. A tie then goes to the higher rounded-up
                                                     // HP.
-                                                    float dist2 = Mathf.Round( ( minDistance - dist ) * 10f ) / 10f;
+                                                    float closerBy = Mathf.Round( ( minDistance - dist ) * 10f ) / 10f;
 
-                                                    if ( (HasTargetForDistantAttack && ( dist2 > 0f && ( !SquadToAttack || Mathf.CeilToInt( Squ.PeopleHPSumValue ) >= Mathf.CeilToInt( SquadToAttack.PeopleHPSumValue ) ) || ( dist2 == 0f && ( SquadToAttack == null || Mathf.CeilToInt( Squ.PeopleHPSumValue ) > Mathf.CeilToInt( SquadToAttack.PeopleHPSumValue ) )  ) ) )
-                                                        || (!HasTargetForDistantAttack && ( SquadToAttack == null || Mathf.CeilToInt( Squ.PeopleHPSumValue ) > Mathf.CeilToInt( SquadToAttack.PeopleHPSumValue ) || SquadToAttack.CanMeleeWithHis 
-                                                        || ( AttackTargetsInMove && Squ.PeopleHPSumValue + Squ.InactivePeopleHPSumValue > SquadToAttack.PeopleHPSumValue + SquadToAttack.InactivePeopleHPSumValue ) )) )
+                                                    if ( (HasTargetForDistantAttack && ( closerBy > 0f && ( !SquadToAttack || Mathf.CeilToInt( squad.PeopleHPSumValue ) >= Mathf.CeilToInt( SquadToAttack.PeopleHPSumValue ) ) || ( closerBy == 0f && ( SquadToAttack == null || Mathf.CeilToInt( squad.PeopleHPSumValue ) > Mathf.CeilToInt( SquadToAttack.PeopleHPSumValue ) )  ) ) )
+                                                        || (!HasTargetForDistantAttack && ( SquadToAttack == null || Mathf.CeilToInt( squad.PeopleHPSumValue ) > Mathf.CeilToInt( SquadToAttack.PeopleHPSumValue ) || SquadToAttack.CanMeleeWithHis 
+                                                        || ( AttackTargetsInMove && squad.PeopleHPSumValue + squad.InactivePeopleHPSumValue > SquadToAttack.PeopleHPSumValue + SquadToAttack.InactivePeopleHPSumValue ) )) )
                                                     {
                                                         // Some targets are skipped: exhausted dragons;
                                                         // meleeable squads while the owner's tile holds a
@@ -929,15 +929,15 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                                                         // regeneration, exhaustion or a running series; and
                                                         // dummies spawned less than 0.5 s ago.
                                                         bool isPriorityTargetDistantAttack = true;
-                                                        if( Squ.ThisIsDragon && Squ.ThisDragon.IsExhausted )
+                                                        if( squad.ThisIsDragon && squad.ThisDragon.IsExhausted )
                                                         {
                                                             isPriorityTargetDistantAttack = false;
                                                         }
-                                                        else if( Squ.CanMeleeWithHis && ownerSquad.SquadTile && ownerSquad.SquadTile.ResourceOnTile && ownerSquad.SquadTile.ResourceOnTile.Quantity > 0 )
+                                                        else if( squad.CanMeleeWithHis && ownerSquad.SquadTile && ownerSquad.SquadTile.ResourceOnTile && ownerSquad.SquadTile.ResourceOnTile.Quantity > 0 )
                                                         {
                                                             isPriorityTargetDistantAttack = false;
                                                         }
-                                                        else if( !Squ.ThisIsDragon && Squ.CanMeleeWithHis && !Squ.ThisDummy )
+                                                        else if( !squad.ThisIsDragon && squad.CanMeleeWithHis && !squad.ThisDummy )
                                                         {
                                                             
                                                             if( IsDuringRegeneration || IsExhausted || TickCounterForDistantAttackSeries > 0 )
@@ -945,20 +945,20 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                                                                 isPriorityTargetDistantAttack = false;
                                                             }
                                                         }
-                                                        else if ( Squ.ThisDummy && Squ.ThisDummy.HelperItem && Squ.ThisDummy.HelperItem.UnscaledTimeSinceSpawn < 0.5f )
+                                                        else if ( squad.ThisDummy && squad.ThisDummy.HelperItem && squad.ThisDummy.HelperItem.UnscaledTimeSinceSpawn < 0.5f )
                                                         {
                                                             isPriorityTargetDistantAttack = false;
                                                         }
 
                                                         if( isPriorityTargetDistantAttack )
                                                         {
-                                                            if ( Squ.People.Count > 0 )
+                                                            if ( squad.People.Count > 0 )
                                                             {
                                                                 indexPeople = i;
-                                                                personSquadToAttack = Squ;
+                                                                personSquadToAttack = squad;
                                                             }
                                                             index = i;
-                                                            SquadToAttack = Squ;
+                                                            SquadToAttack = squad;
                                                             minDistance = dist;
                                                             CurrentTargetPos = SquadToAttack.transform.position;
                                                             SomeoneUnderAttack = true;
@@ -974,9 +974,9 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                                                 // The first squad with ProvokeDistantAttacks found
                                                 // on this pass starts the search over, with only
                                                 // provoking squads taken into account.
-                                                if (!IsFirstDistantAttackSerie && Squ.ProvokeDistantAttacks )
+                                                if (!onlyProvokingSquads && squad.ProvokeDistantAttacks )
                                                 {
-                                                    IsFirstDistantAttackSerie = true;
+                                                    onlyProvokingSquads = true;
                                                     searchTargetAgain = true;
                                                     break;
                                                 }
@@ -1069,15 +1069,15 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
             {
                 for( int i = 0; i < DistantAttackEffectTargets.Count; i++ )
                 {
-                    GameObject go = DistantAttackEffectTargets[i];
-                    if ( go )
+                    GameObject marker = DistantAttackEffectTargets[i];
+                    if ( marker )
                     {
                         // With DistantAttackOnlyOne, only the marker on the target's tile is
                         // shown. Otherwise all of them are.
-                        bool goActive = !DistantAttackOnlyOne || ( SquadToAttack && go.transform.position == SquadToAttack.transform.position );
-                        if ( go.GetActive() != goActive )
+                        bool markerActive = !DistantAttackOnlyOne || ( SquadToAttack && marker.transform.position == SquadToAttack.transform.position );
+                        if ( marker.GetActive() != markerActive )
                         {
-                            go.SetActive( goActive );
+                            marker.SetActive( markerActive );
                         }
                     }
                 }
@@ -1093,10 +1093,10 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
             {
                 for( int i = 0; i < DistantAttackEffectTargets.Count; i++ )
                 {
-                    GameObject go = DistantAttackEffectTargets[i];
-                    if ( go && !go.GetActive() )
+                    GameObject marker = DistantAttackEffectTargets[i];
+                    if ( marker && !marker.GetActive() )
                     {
-                        go.SetActive( true );
+                        marker.SetActive( true );
                     }
                 }
             }
@@ -1136,45 +1136,45 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                                 {
                                     for ( int j = 0; j < SquadsAt.Count; j++ )
                                     {
-                                        ELVONEXSquadController Squ = SquadsAt[j];
-                                        if ( Squ == null || ( IsFirstDistantAttackSerie && !Squ.ProvokeDistantAttacks ) )
+                                        ELVONEXSquadController squad = SquadsAt[j];
+                                        if ( squad == null || ( onlyProvokingSquads && !squad.ProvokeDistantAttacks ) )
                                         {
                                             continue;
                                         }
 
-                                        if ( HasTargetForDistantAttack == false && !ownerSquad.ThisDragon && ( Squ.AvargePeoplePosition.x < DistantAttackPos.x - 0.5f || Squ.AvargePeoplePosition.x > DistantAttackPos.x + 0.5f ||
-                                            Squ.AvargePeoplePosition.y < DistantAttackPos.y - 0.5f || Squ.AvargePeoplePosition.y > DistantAttackPos.y + 0.5f ) )
+                                        if ( HasTargetForDistantAttack == false && !ownerSquad.ThisDragon && ( squad.AvargePeoplePosition.x < DistantAttackPos.x - 0.5f || squad.AvargePeoplePosition.x > DistantAttackPos.x + 0.5f ||
+                                            squad.AvargePeoplePosition.y < DistantAttackPos.y - 0.5f || squad.AvargePeoplePosition.y > DistantAttackPos.y + 0.5f ) )
                                         {
                                             continue;
                                         }
 
-                                        if ( Squ.Player != ownerSquad.Player )
+                                        if ( squad.Player != ownerSquad.Player )
                                         {
-                                            if ( Squ.Player != ELVONEX_PLAYER.NONE || Squ.ThisDragon )  //enemy
+                                            if ( squad.Player != ELVONEX_PLAYER.NONE || squad.ThisDragon )  //enemy
                                             {
-                                                if ( !ownerSquad.ThisDragon || ownerSquad.ThisDragon.BaitSquadType == string.Empty || !(ownerSquad.ThisDragon.BaitSquadType.Contains( Squ.SquadType ) ) )
+                                                if ( !ownerSquad.ThisDragon || ownerSquad.ThisDragon.BaitSquadType == string.Empty || !(ownerSquad.ThisDragon.BaitSquadType.Contains( squad.SquadType ) ) )
                                                 {
-                                                    NotifySquadBeforePerformAttack(Squ);
+                                                    NotifySquadBeforePerformAttack(squad);
 
                                                     // An exhausted squad only keeps aiming when this
                                                     // tick is a real shot.
                                                     if ( needTimeToNextDistantAttackDecrement || !this.IsExhausted )
                                                     {
-                                                        CurrentTargetPos = Squ.AvargePeoplePosition;
-                                                        CurrentTargetSquad = SquadToAttack = Squ;
+                                                        CurrentTargetPos = squad.AvargePeoplePosition;
+                                                        CurrentTargetSquad = SquadToAttack = squad;
 
-                                                        UpdateAttackingEffects( Squ );
+                                                        UpdateAttackingEffects( squad );
 
                                                         SomeoneUnderAttack = true;
 
-                                                        if( Squ.People.Count > 0 || AttackTargetsInMove)
+                                                        if( squad.People.Count > 0 || AttackTargetsInMove)
                                                         {
                                                             // The nested ifs mean damage is dealt only on a real
                                                             // shot, and never during melee combat.
                                                             if ( needTimeToNextDistantAttackDecrement ) //If  DistantAttack Then Damage
                                                             if ( !ownerSquad.IsDuringCombat )
                                                             {
-                                                                this.PerformAttack( Squ );
+                                                                this.PerformAttack( squad );
                                                             }
                                                         }
                                                     }
@@ -1200,10 +1200,10 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
         {
             for( int i = 0; i < DistantAttackEffectTargets.Count; i++ )
             {
-                GameObject go = DistantAttackEffectTargets[i];
-                if ( go && go.GetActive() )
+                GameObject marker = DistantAttackEffectTargets[i];
+                if ( marker && marker.GetActive() )
                 {
-                    go.SetActive( false );
+                    marker.SetActive( false );
                 }
             }
         }
@@ -1346,11 +1346,11 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
 
         // Idle means no target and no running attack. Facing a meleeable ordinary squad also
         // counts as idle for regeneration.
-        bool moveOrNullMorphState = !SomeoneUnderAttack && !DuringDistantAttack || ( CurrentTargetSquad && CurrentTargetSquad.CanMeleeWithHis && !CurrentTargetSquad.ThisIsDragon && !CurrentTargetSquad.ThisDummy );
+        bool idle = !SomeoneUnderAttack && !DuringDistantAttack || ( CurrentTargetSquad && CurrentTargetSquad.CanMeleeWithHis && !CurrentTargetSquad.ThisIsDragon && !CurrentTargetSquad.ThisDummy );
 
         bool wasBattleCry = ownerSquad.IsDuringCombat || ( ownerSquad.ThisIsDragon && ownerSquad.ThisDragon.IsExhausted && dummiesOnTile );
 
-        if( moveOrNullMorphState && !wasBattleCry )
+        if( idle && !wasBattleCry )
         {
             if( !this.OwnerSquad.IsDuringMovement || duringOwnMorph )
             {
@@ -1390,11 +1390,11 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
 
         // People show regeneration while exhausted, regenerating or in cooldown, as long as they
         // are neither fighting nor moving.
-        bool outOfCombat = ( IsDuringRegeneration || IsExhausted || TickCounterForDistantAttackCooldown > 0 ) && !OwnerSquad.IsDuringCombat && !OwnerSquad.IsDuringMovement;
+        bool inRegeneration = ( IsDuringRegeneration || IsExhausted || TickCounterForDistantAttackCooldown > 0 ) && !OwnerSquad.IsDuringCombat && !OwnerSquad.IsDuringMovement;
 
 
         bool lookAtTarget = false;
-        if ( outOfCombat && SquadToAttack )
+        if ( inRegeneration && SquadToAttack )
         {
             lookAtTarget = true;
             // The facing is rounded to whole tiles. Example: an offset of (0.6, -1.4) gives (1,
@@ -1414,7 +1414,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
             OwnerSquad.LookAtDir.x = Mathf.RoundToInt(CurrentTargetPos.x - OwnerSquad.transform.position.x);
 			OwnerSquad.LookAtDir.y = Mathf.RoundToInt(CurrentTargetPos.y - OwnerSquad.transform.position.y);
         }
-        else if( !CurrentTargetSquad && !hasTarget && !outOfCombat )
+        else if( !CurrentTargetSquad && !hasTarget && !inRegeneration )
         {
             lookAtTarget = false;
         }
@@ -1422,7 +1422,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
         foreach( ELVONEXSquadPersonController person in OwnerSquad.People )
         {
             if( !person ) continue;
-            person.InRegeneration = outOfCombat;
+            person.InRegeneration = inRegeneration;
             person.HasTarget = hasTarget;
             person.TickToResetTarget = 0;
             if ( hasTarget )
@@ -1520,10 +1520,10 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
         float killCount = 0;
         float killForce = 0;
 
-        float nowUnitsMult = Mathf.Max( fromDistantAttacks.TotalTargetsCount, 1 );
+        float targetsCount = Mathf.Max( fromDistantAttacks.TotalTargetsCount, 1 );
         // Example: multiplier 1, building 1.2, booze 1, neighbours 1, upgrade 1, split over 2
         // targets gives 0.6.
-        float myStrength = updatedAttackMult * distantAttackBoostByBuilding * fromSquad.AttackMultByBoozeItem * fromSquad.AttackBoostMultByNeighbors * upgradeDistantAttackMult / nowUnitsMult;
+        float myStrength = updatedAttackMult * distantAttackBoostByBuilding * fromSquad.AttackMultByBoozeItem * fromSquad.AttackBoostMultByNeighbors * upgradeDistantAttackMult / targetsCount;
         if( float.IsInfinity( myStrength ) || float.IsNaN( myStrength ) )
         {
             Debug.LogError( "myStrength " + myStrength );
@@ -1551,7 +1551,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                 killCount = fromSquad.PeopleHPSumValue * updateStrength;
             }
 
-            bool wasSomeonePeople = killCount > 0;
+            bool hasDamage = killCount > 0;
             if( killCount > 0 )
             {
                 // A hit that does damage kills at least MinimumKillCountPerSquad + 25% of itself.
@@ -1559,7 +1559,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                 killCount = Mathf.Max( killCount, ELVONEXMainConfig.Get().GameplaySettings.MinimumKillCountPerSquad + killCount * 0.25f );
             }
             killCount = Mathf.Round( killCount * PeopleKillIntervalMult * 100 ) / 100; //Damage = HP * Multiplier
-            if( killCount <= 0 && wasSomeonePeople )
+            if( killCount <= 0 && hasDamage )
             {
                 killCount = 0.01f;
             }
@@ -1617,7 +1617,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
         {
             // Example: killCount 1.0 with DefaultHPFracture 0.5 gives ceil(3) = 3 arrows attached
             // to people.
-            int removeArrows = Mathf.CeilToInt( 1.5f * killCount / ELVONEXMainConfig.Get().GameplaySettings.DefaultHPFracture );
+            int arrowsToStick = Mathf.CeilToInt( 1.5f * killCount / ELVONEXMainConfig.Get().GameplaySettings.DefaultHPFracture );
             for( int i = ActiveBullets.Count - 1; i >= 0; i-- )
             {
                 GameObject bullet = ActiveBullets[i];
@@ -1634,15 +1634,15 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                     {
                         // Walks from the last person toward the first. The iterator moves on
                         // before use, so breaking out stays simple.
-                        LinkedListNode<ELVONEXSquadPersonController> peopleIterator = squad.People.Last;
-                        LinkedListNode<ELVONEXSquadPersonController> personIterator = peopleIterator;
+                        LinkedListNode<ELVONEXSquadPersonController> personNode = squad.People.Last;
+                        LinkedListNode<ELVONEXSquadPersonController> nextNode = personNode;
 
-                        while( personIterator != null )
+                        while( nextNode != null )
                         {
-                            peopleIterator = personIterator;
-                            personIterator = personIterator.Previous;
+                            personNode = nextNode;
+                            nextNode = nextNode.Previous;
 
-                            ELVONEXSquadPersonController person = peopleIterator.Value;
+                            ELVONEXSquadPersonController person = personNode.Value;
 
 
                             if( person.HaveBloodSourceObject )
@@ -1661,14 +1661,14 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                                     parabolic.IsStopped = true;
                                     parabolic.StopBeforeEndTimeOfLife = 1f;
                                     parabolic.StartTimeOfLife = parabolic.TimeOfLife = 3f;
-                                    removeArrows--;
+                                    arrowsToStick--;
                                     break;
                                 }
                             }
                         }
                     }
 
-                    if( removeArrows <= 0 )
+                    if( arrowsToStick <= 0 )
                     {
                         break;
                     }
@@ -1793,25 +1793,25 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                 // effects than targets.
                 if ( !someSquadOnTarget || this.ActiveDistantAttackSFXs.Count < this.TotalTargetsCount )
                 {
-                    GameObject go = Instantiate( this.DistantAttackSFX, OwnerSquad.AvargeSpritePeoplePosition, Quaternion.Euler( 0, -90, 0 ) ) as GameObject;
-                    go.transform.parent = squad.transform;
+                    GameObject effect = Instantiate( this.DistantAttackSFX, OwnerSquad.AvargeSpritePeoplePosition, Quaternion.Euler( 0, -90, 0 ) ) as GameObject;
+                    effect.transform.parent = squad.transform;
 
-                    float angle = 57.29578f * Vector3.AngleBetween( new Vector3( 1, 0, 0 ), Vector3.Scale( go.transform.position - squad.AvargePeoplePosition, new Vector3( 1f, 1f, 0f ) ) );
-                    if( go.transform.position.y < squad.AvargePeoplePosition.y )
+                    float angle = 57.29578f * Vector3.AngleBetween( new Vector3( 1, 0, 0 ), Vector3.Scale( effect.transform.position - squad.AvargePeoplePosition, new Vector3( 1f, 1f, 0f ) ) );
+                    if( effect.transform.position.y < squad.AvargePeoplePosition.y )
                     {
                         angle *= -1f;
                     }
 
-                    go.transform.Rotate( angle, 0f, 0f );
+                    effect.transform.Rotate( angle, 0f, 0f );
 
                     angle += 90f;
                     if( angle > 180f ) { angle -= 360f; }
                     if( angle < -180f ) { angle += 360f; }
 
-                    go.GetComponent<ParticleSystem>().startRotation = -angle * Mathf.Deg2Rad;
+                    effect.GetComponent<ParticleSystem>().startRotation = -angle * Mathf.Deg2Rad;
 
 
-                    this.ActiveDistantAttackSFXs.Add( go );
+                    this.ActiveDistantAttackSFXs.Add( effect );
                 }
             }
         }
@@ -1856,19 +1856,19 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
 
             if( this.SpawnBulletInterval == this.StartBulletInterval )
             {
-                ELVONEXSquadPersonController personToAttack = null;
+                ELVONEXSquadPersonController firstShooter = null;
                 if( this.OwnerSquad.People.Count > 0 )
                 {
-                    personToAttack = this.OwnerSquad.People.First.Value;
+                    firstShooter = this.OwnerSquad.People.First.Value;
                 }
                 else if( this.OwnerSquad.InactivePeople.Count > 0 && AttackInMove )
                 {
-                    personToAttack = this.OwnerSquad.InactivePeople.First.Value;
+                    firstShooter = this.OwnerSquad.InactivePeople.First.Value;
                 }
 
-                if( personToAttack && !personToAttack.InDistantCombat )
+                if( firstShooter && !firstShooter.InDistantCombat )
                 {
-                    personToAttack.SetDistantCombat( true );
+                    firstShooter.SetDistantCombat( true );
                 }
             }
 
@@ -1902,36 +1902,36 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                                     this.ShooterID = UnityEngine.Random.Range( 0, shootersCount );
                                 }
 
-                                ELVONEXSquadPersonController shooterFirstPerson = null;
+                                ELVONEXSquadPersonController shooter = null;
                                 if( this.SpawnBulletInterval == this.StartBulletInterval )
                                 {
                                     if( this.OwnerSquad.People.Count > 0 )
                                     {
-                                        shooterFirstPerson = this.OwnerSquad.People.First.Value;
+                                        shooter = this.OwnerSquad.People.First.Value;
                                     }
                                     else if( this.OwnerSquad.InactivePeople.Count > 0 && AttackInMove )
                                     {
-                                        shooterFirstPerson = this.OwnerSquad.InactivePeople.First.Value;
+                                        shooter = this.OwnerSquad.InactivePeople.First.Value;
                                     }
                                 }
                                 else
                                 {
                                     if( this.OwnerSquad.People.Count > 0 && this.ShooterID < this.OwnerSquad.People.Count )
                                     {
-                                        shooterFirstPerson = this.OwnerSquad.People.ElementAt( this.ShooterID );
+                                        shooter = this.OwnerSquad.People.ElementAt( this.ShooterID );
                                     }
                                     else if( this.OwnerSquad.InactivePeople.Count > 0 && ( this.ShooterID - this.OwnerSquad.People.Count ) < this.OwnerSquad.InactivePeople.Count && AttackInMove )
                                     {
-                                        shooterFirstPerson = this.OwnerSquad.InactivePeople.ElementAt( this.ShooterID - this.OwnerSquad.People.Count );
+                                        shooter = this.OwnerSquad.InactivePeople.ElementAt( this.ShooterID - this.OwnerSquad.People.Count );
                                     }
                                 }
-                                if( shooterFirstPerson )
+                                if( shooter )
                                 {
-                                    if( shooterFirstPerson.IsActive || AttackInMove )
+                                    if( shooter.IsActive || AttackInMove )
                                     {
-                                        if( !shooterFirstPerson.InDistantCombat )
+                                        if( !shooter.InDistantCombat )
                                         {
-                                            shooterFirstPerson.SetDistantCombat( true );
+                                            shooter.SetDistantCombat( true );
                                         }
 
                                         // The first shot switches to DefaultBulletInterval. After
@@ -1952,47 +1952,47 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
 
                                         if( this.SpawnBulletInterval != 0 )
                                         {
-                                            Vector3 posPerson = shooterFirstPerson.transform.position;
+                                            Vector3 posPerson = shooter.transform.position;
                                             bool wasWatchtower = ( this == this.OwnerSquad.WatchTowerDistantAttacks && this.MyTile.BuildingOnTile && this.MyTile.BuildingOnTile.HelperWatchtowerBuilding && this.MyTile.BuildingOnTile.HelperWatchtowerBuilding.MyBallistaSpriteRenderer );
                                             float beginZAdd = 0;
                                             if( wasWatchtower )
                                             {
-                                                ELVONEXSpriteSorter sorter2 = this.MyTile.BuildingOnTile.HelperWatchtowerBuilding.MyBallistaSpriteRenderer.GetComponent<ELVONEXSpriteSorter>();
-                                                if( sorter2 )
+                                                ELVONEXSpriteSorter sorter = this.MyTile.BuildingOnTile.HelperWatchtowerBuilding.MyBallistaSpriteRenderer.GetComponent<ELVONEXSpriteSorter>();
+                                                if( sorter )
                                                 {
-                                                    beginZAdd = sorter2.AddZToSorting;
+                                                    beginZAdd = sorter.AddZToSorting;
                                                 }
 
                                                 posPerson = this.MyTile.BuildingOnTile.HelperWatchtowerBuilding.MyBallistaSpriteRenderer.transform.position + new Vector3( 0, -0.05f, 0 );
                                             }
-                                            else if( shooterFirstPerson.AnimPersonObject )
+                                            else if( shooter.AnimPersonObject )
                                             {
-                                                posPerson = shooterFirstPerson.AnimPersonObject.transform.position;
+                                                posPerson = shooter.AnimPersonObject.transform.position;
                                             }
-                                            else if( shooterFirstPerson.VisualPersonObject )
+                                            else if( shooter.VisualPersonObject )
                                             {
-                                                posPerson = shooterFirstPerson.VisualPersonObject.transform.position;
+                                                posPerson = shooter.VisualPersonObject.transform.position;
                                             }
                                             posPerson.z = 0;
 
-                                            GameObject go = null;
+                                            GameObject bullet = null;
 
-                                            if ( go == null )
+                                            if ( bullet == null )
                                             {
-                                                go = Instantiate( this.BulletPrefab, posPerson, Quaternion.Euler( 0, 0, 0 ) ) as GameObject;
+                                                bullet = Instantiate( this.BulletPrefab, posPerson, Quaternion.Euler( 0, 0, 0 ) ) as GameObject;
                                             }
 
-                                            if( go )
+                                            if( bullet )
                                             {
                                                 NotifiyWasSomeBulletFireNow();
-                                                ELVONEXParabolicMove parabolic = go.GetComponent<ELVONEXParabolicMove>();
+                                                ELVONEXParabolicMove parabolic = bullet.GetComponent<ELVONEXParabolicMove>();
                                                 if( parabolic )
                                                 {
                                                     parabolic.DefaultBeginSpriteSorterAddZ = beginZAdd;
-                                                    float addDiffForMove = 0.5f;
+                                                    float scatter = 0.5f;
 
                                                     bool isRandomSimple = true;
-                                                    Vector3 addDiff = Vector3.zero;
+                                                    Vector3 aimShift = Vector3.zero;
                                                     if ( squad.RealPreviousTile )
                                                     {
                                                         // A target more than one diagonal tile away, with
@@ -2004,7 +2004,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                                                             if ( ( base.transform.position - squad.AvargePeoplePosition ).magnitude > Mathf.Sqrt( 2 ) * 2 )
                                                             {
                                                                 //Squad try to outdistance
-                                                                addDiff = squad.RealPreviousTile.transform.position - squad.transform.position;
+                                                                aimShift = squad.RealPreviousTile.transform.position - squad.transform.position;
                                                             }
                                                         }
                                                     }
@@ -2023,11 +2023,11 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                                                         // Scatter grows with the target's size. Example:
                                                         // half of PeopleCapPerSquad gives 0.02 + 0.3 * 0.75
                                                         // = 0.245. A single person adds 0.2.
-                                                        addDiffForMove = 0.02f + 0.3f * (1f - Mathf.Pow((1f - Mathf.Clamp( squad.PeopleHPSumValue / ELVONEXMainConfig.Get().GameplaySettings.PeopleCapPerSquad, 0f, 1f ) ), 2));
+                                                        scatter = 0.02f + 0.3f * (1f - Mathf.Pow((1f - Mathf.Clamp( squad.PeopleHPSumValue / ELVONEXMainConfig.Get().GameplaySettings.PeopleCapPerSquad, 0f, 1f ) ), 2));
 
                                                         if ( personInSquadToAttack.IsSinglePerson )
                                                         {
-                                                            addDiffForMove += 0.2f;
+                                                            scatter += 0.2f;
                                                         }
 
 
@@ -2035,9 +2035,9 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                                                         // -666 marks a position that has not been recorded
                                                         // yet, so the live position is used.
                                                         if ( posTarget.x == -666 ) { posTarget = personInSquadToAttack.transform.position; }
-                                                        posTarget += addDiff;
-                                                        parabolic.MinDestinationPlace = new Vector2( posTarget.x + UnityEngine.Random.Range( -addDiffForMove, addDiffForMove ), posTarget.y + UnityEngine.Random.Range( -addDiffForMove, addDiffForMove ) + 0.1f );
-                                                        parabolic.MaxDestinationPlace = new Vector2( posTarget.x + UnityEngine.Random.Range( -addDiffForMove, addDiffForMove ), posTarget.y + UnityEngine.Random.Range( -addDiffForMove, addDiffForMove ) + 0.1f );
+                                                        posTarget += aimShift;
+                                                        parabolic.MinDestinationPlace = new Vector2( posTarget.x + UnityEngine.Random.Range( -scatter, scatter ), posTarget.y + UnityEngine.Random.Range( -scatter, scatter ) + 0.1f );
+                                                        parabolic.MaxDestinationPlace = new Vector2( posTarget.x + UnityEngine.Random.Range( -scatter, scatter ), posTarget.y + UnityEngine.Random.Range( -scatter, scatter ) + 0.1f );
 
                                                         // Half of the arrows aimed at a bouncing squad end
                                                         // early and do not fade, so they are seen to bounce
@@ -2058,9 +2058,9 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                                                     if( isRandomSimple )
                                                     {
                                                         Vector3 posTarget = squad.PreviousAvargePeoplePosition;
-                                                        posTarget += addDiff;
-                                                        parabolic.MinDestinationPlace = new Vector2( posTarget.x + UnityEngine.Random.Range( -addDiffForMove, addDiffForMove ), posTarget.y + UnityEngine.Random.Range( -addDiffForMove, addDiffForMove ) );
-                                                        parabolic.MaxDestinationPlace = new Vector2( posTarget.x + UnityEngine.Random.Range( -addDiffForMove, addDiffForMove ), posTarget.y + UnityEngine.Random.Range( -addDiffForMove, addDiffForMove ) );
+                                                        posTarget += aimShift;
+                                                        parabolic.MinDestinationPlace = new Vector2( posTarget.x + UnityEngine.Random.Range( -scatter, scatter ), posTarget.y + UnityEngine.Random.Range( -scatter, scatter ) );
+                                                        parabolic.MaxDestinationPlace = new Vector2( posTarget.x + UnityEngine.Random.Range( -scatter, scatter ), posTarget.y + UnityEngine.Random.Range( -scatter, scatter ) );
                                                     }
 
                                                     parabolic.Ini();
@@ -2073,7 +2073,7 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
                                             // The bullet is tracked even without a parabolic
                                             // mover. It is removed from the list once it has been
                                             // destroyed.
-                                            this.ActiveBullets.Add( go );
+                                            this.ActiveBullets.Add( bullet );
                                         }
                                     }
                                 }
