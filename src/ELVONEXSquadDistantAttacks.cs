@@ -1348,9 +1348,9 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
         // counts as idle for regeneration.
         bool idle = !SomeoneUnderAttack && !DuringDistantAttack || ( CurrentTargetSquad && CurrentTargetSquad.CanMeleeWithHis && !CurrentTargetSquad.ThisIsDragon && !CurrentTargetSquad.ThisDummy );
 
-        bool wasBattleCry = ownerSquad.IsDuringCombat || ( ownerSquad.ThisIsDragon && ownerSquad.ThisDragon.IsExhausted && dummiesOnTile );
+        bool regenerationBlocked = ownerSquad.IsDuringCombat || ( ownerSquad.ThisIsDragon && ownerSquad.ThisDragon.IsExhausted && dummiesOnTile );
 
-        if( idle && !wasBattleCry )
+        if( idle && !regenerationBlocked )
         {
             if( !this.OwnerSquad.IsDuringMovement || duringOwnMorph )
             {
@@ -2324,10 +2324,10 @@ public class ELVONEXSquadDistantAttacks : MonoBehaviour
     /// <summary>
     /// Makes another component the source of bounced shots. The argument must not be null.
     /// </summary>
-    public void SetPreviousDistantAttacks( ELVONEXSquadDistantAttacks newPreviousOwner )
+    public void SetPreviousDistantAttacks( ELVONEXSquadDistantAttacks sourceAttacks )
     {
-        PreviousOwner = newPreviousOwner.OwnerSquad;
-        PreviousDistantAttacks = newPreviousOwner;
+        PreviousOwner = sourceAttacks.OwnerSquad;
+        PreviousDistantAttacks = sourceAttacks;
     }
 
     public void SetThisIsBounceAttack( bool value )
